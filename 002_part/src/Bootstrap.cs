@@ -1,0 +1,41 @@
+/*
+ * Waits one frame, forces the track mod to 0 outside the editor and starts loading the common
+ * asset bundle. It then opens the main-menu scene, or, in the editor with startInMainMenu off,
+ * loads initialTrack directly.
+ */
+using System.Collections;
+
+[System.Serializable]
+public  class Bootstrap :  UnityEngine.MonoBehaviour
+{
+	public bool startInMainMenu = true;
+
+	public string initialTrack = "UrbanEasy";
+
+	public int initialTrackMod = 0;
+
+	public System.Collections.IEnumerator Start(
+		)
+	{
+		Bootstrap self_ = this;
+		yield return null;
+
+		TrackWorld.initialTrackMod = ! UnityEngine.Application.isEditor ? 0 : self_.initialTrackMod;
+
+		ResourceMgr.Inst.Load("common.assetBundle");
+
+		if (UnityEngine.Application.isEditor && ! self_.startInMainMenu)
+		{
+			Game.Inst.LoadTrack(self_.initialTrack);
+		}
+		else
+		{
+			UnityEngine.Application.LoadLevel("LightCycleMainMenu");
+		}
+	}
+
+	public void Main(
+		)
+	{
+	}
+}

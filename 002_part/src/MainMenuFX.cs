@@ -1,0 +1,485 @@
+/*
+ * Runs the main-menu showcase of the light cycle. Start either plays the one-time camera intro or
+ * loads the chosen character, then spawns the cycle and finds its joints. After that,
+ * OnChangeState swaps between the DoCycle, DoSideview and DoDriveoff coroutines as the menu state
+ * changes. All three share EaseCamera and the cached rootJoint and lean fields, while LateUpdate
+ * scrolls the ground and spins the wheels every frame. LoadModel and SwitchCyclePrefab can replace
+ * the cycle mid-menu while keeping its pose.
+ */
+using System.Collections;
+
+[System.Serializable]
+public class MainMenuFX
+:
+	UnityEngine.MonoBehaviour
+{
+	public UnityEngine.Animation lightCyclePrefab;
+
+	public UnityEngine.GameObject bikeResPrefab;
+
+	public UnityEngine.Animation cameraIntroAnimation;
+
+	public string blackGuardResourceName = "blackGuard-mainMenu";
+
+	public string femaleResourceName = "femaleCycle-mainMenu";
+
+	public UnityEngine.Transform ground;
+
+	public UnityEngine.Transform sideviewLocation;
+
+	public float cameraEaseRate = (float) 0.9;
+
+	public float titleMinZ = (float) 0;
+
+	public float titleMaxZ = (float) 5;
+
+	public float groundSpeed = (float) 5;
+
+	public float groundMod = (float) 50;
+
+	public float wheelTurn = (float) 5;
+
+	public float driveOffSpeed = (float) 25;
+
+	public float leanBias = (float) 30;
+
+	private UnityEngine.Animation lightCycle;
+
+	/// <summary>
+	/// rootJoint is the spawned cycle's own transform, and all menu motion moves it; the wheel
+	/// joints are children found by path under it.
+	/// </summary>
+	private UnityEngine.Transform rootJoint;
+
+	private UnityEngine.Transform frontWheelJoint;
+
+	private UnityEngine.Transform rearWheelJoint;
+
+	private UnityEngine.Transform cameraRoot;
+
+	private UnityEngine.Vector3 initialCameraPosition;
+
+	private UnityEngine.Quaternion initialCameraRotation;
+
+	private UnityEngine.Vector3 targetCameraPosition;
+
+	private UnityEngine.Quaternion targetCameraRotation;
+
+	private UnityEngine.Vector3 initialCyclePosition;
+
+	/// <summary>
+	/// The lean clip is used as a pose dial rather than played: its speed stays 0 and
+	/// normalizedTime selects the tilt, with 0.5 as the middle pose.
+	/// </summary>
+	private UnityEngine.AnimationState lean;
+
+	private Ribbon ribbon;
+
+	private UnityEngine.Quaternion wheelRot = UnityEngine.Quaternion.identity;
+
+	/// <summary>
+	/// Static, so it outlives this component across scene loads; the camera intro plays only on the
+	/// first menu visit in a run, or never once SkipIntro is set.
+	/// </summary>
+	private static bool firstTime = true;
+
+	/// <summary>
+	/// Starts true, so IsIntroAnimationPlaying reports true until Start has finished spawning the
+	/// cycle.
+	/// </summary>
+	private bool isLoadingOtherCharacter = true;
+
+	private float initialGroundSpeed;
+
+	private MainMenuUI mainMenu;
+
+	/// <summary>
+	/// The asset shown in place of lightCyclePrefab; null means the default prefab is in use, which
+	/// lets LoadModel skip reloading an asset already on screen.
+	/// </summary>
+	private AssetResource resource;
+
+	public System.Collections.IEnumerator LoadModel(
+		)
+	{
+		// Picks the cycle from the customization choice and swaps only when the wanted asset
+		// differs from resource, so repeated calls do nothing; an unfinished load shows the
+		// buffering UI while the coroutine waits on PendingLoad.
+		if (CustomizationMgr.Inst.isBlackGuard)
+		{
+			if (((object) resource == null) || ! (((Resource) resource).id == blackGuardResourceName)) {
+				resource = (AssetResource) ResourceMgr.Inst.Load(blackGuardResourceName);
+				if (! ((Resource) resource).IsLoaded) {
+					mainMenu.ShowBuffering();
+					yield return ((Resource) resource).PendingLoad;
+					mainMenu.HideBuffering();
+				}
+				SwitchCyclePrefab(resource.AssetAsGameObject.animation);
+			}
+		}
+		else
+		{
+			if (CustomizationMgr.Inst.gender == CustomizationMgr.Gender.Male)
+			{
+				// Going back to male swaps only when a resource model is showing, and clears
+				// resource so a later female or black-guard choice loads again.
+				if ((object) resource != null)
+				{
+					resource = null;
+					SwitchCyclePrefab(lightCyclePrefab);
+				}
+			}
+			else
+			{
+				if (((object) resource == null) || ! (((Resource) resource).id == femaleResourceName)) {
+					resource = (AssetResource) ResourceMgr.Inst.Load(femaleResourceName);
+					if (! ((Resource) resource).IsLoaded) {
+						mainMenu.ShowBuffering();
+						yield return ((Resource) resource).PendingLoad;
+						mainMenu.HideBuffering();
+					}
+					SwitchCyclePrefab(resource.AssetAsGameObject.animation);
+				}
+			}
+		}
+	}
+
+	public bool IsIntroAnimationPlaying(
+		)
+	{
+		return isLoadingOtherCharacter;
+	}
+
+	public void SwitchCyclePrefab(
+			UnityEngine.Animation prefab )
+	{
+		MainMenuFX self_ = this;
+		// The new cycle spawns at the old one's current position and rotation, so a swap during a
+		// sway or drive-off does not jump.
+		UnityEngine.Animation newLightCycle = (UnityEngine.Animation) UnityEngine.Object.Instantiate(prefab, rootJoint.position, rootJoint.rotation);
+		UnityEngine.AnimationState newLean = newLightCycle["lean"];
+
+		newLean.speed = 0.0F;
+		// Copying normalizedTime keeps the current tilt, so the swap does not pop to another lean.
+		newLean.normalizedTime = lean.normalizedTime;
+
+		UnityEngine.Object.Destroy(lightCycle.gameObject);
+
+		lightCycle = newLightCycle;
+		lean = newLean;
+
+		// Must run before the ribbon reroot, because the Find below goes through rootJoint, which
+		// only now points at the new cycle; until then the wheel joint fields still refer to the
+		// destroyed one.
+		self_.CannabalizeCycle();
+
+		ribbon.RerootChasis(rootJoint.Find("tl_r_v_m_lightBikeStandard:dx_c_root/tl_r_v_m_lightBikeStandard:def_main"));
+	}
+
+	private void CannabalizeCycle(
+		)
+	{
+		rootJoint = lightCycle.transform;
+		frontWheelJoint = rootJoint.Find("tl_r_v_m_lightBikeStandard:dx_c_root/tl_r_v_m_lightBikeStandard:def_c_wheelFront");
+		rearWheelJoint = rootJoint.Find("tl_r_v_m_lightBikeStandard:dx_c_root/tl_r_v_m_lightBikeStandard:def_c_wheelRear");
+	}
+
+	public System.Collections.IEnumerator Start(
+		)
+	{
+		MainMenuFX self_ = this;
+		self_.cameraRoot = UnityEngine.Camera.main.transform;
+		self_.initialCameraPosition = self_.cameraRoot.position;
+		self_.initialCameraRotation = self_.cameraRoot.rotation;
+
+		// On the first visit with an intro prefab, the camera is parented to the intro animation
+		// and zeroed so the MainMenuCameraTrack clip drives it; it is unparented and restored to
+		// its saved pose after the intro.
+		if (MainMenuFX.firstTime && self_.bikeResPrefab)
+		{
+			self_.cameraRoot.parent = self_.cameraIntroAnimation.transform;
+			self_.cameraRoot.localPosition = UnityEngine.Vector3.zero;
+			self_.cameraRoot.localRotation = UnityEngine.Quaternion.identity;
+
+			self_.cameraIntroAnimation.Play("MainMenuCameraTrack");
+		}
+
+		self_.initialGroundSpeed = self_.groundSpeed;
+		self_.mainMenu = (MainMenuUI) GetComponent(typeof(MainMenuUI));
+
+		UnityEngine.Animation pendingAnimation = self_.lightCyclePrefab;
+		bool isIntro = false;
+
+		self_.ribbon = (Ribbon) GetComponent(typeof(Ribbon));
+		self_.ribbon.enabled = false;
+		// Disable for the main menu
+
+		if (Game.Inst && Game.Inst.Attribs.ContainsKey("SkipIntro"))
+		{
+			MainMenuFX.firstTime = false;
+		}
+
+		if (MainMenuFX.firstTime && self_.bikeResPrefab)
+		{
+			// Intro timing: 0.15 s before the bikeResPrefab effect spawns, then 2.6 s for it to
+			// play before it is removed.
+			yield return new UnityEngine.WaitForSeconds((float) 0.15);
+
+			UnityEngine.GameObject go = (UnityEngine.GameObject) UnityEngine.Object.Instantiate(self_.bikeResPrefab, self_.transform.position, self_.transform.rotation);
+
+			yield return new UnityEngine.WaitForSeconds((float) 2.6);
+			// finish the intro
+
+			UnityEngine.Object.Destroy(go);
+
+			self_.cameraRoot.parent = null;
+			self_.cameraRoot.position = self_.initialCameraPosition;
+			self_.cameraRoot.rotation = self_.initialCameraRotation;
+
+			MainMenuFX.firstTime = false;
+
+			isIntro = true;
+		}
+		else if (CustomizationMgr.Inst.isBlackGuard)
+		{
+			self_.mainMenu.ShowBuffering();
+
+			// Without the intro, the black guard must wait for its asset before the cycle can be
+			// spawned, so buffering stays visible until PendingLoad completes.
+			self_.isLoadingOtherCharacter = true;
+			AssetResource assetHandle = (AssetResource) ResourceMgr.Inst.Load(self_.blackGuardResourceName);
+			yield return ((Resource) assetHandle).PendingLoad;
+
+			pendingAnimation = assetHandle.AssetAsGameObject.animation;
+			self_.mainMenu.HideBuffering();
+		}
+
+		// Only the Animation component is destroyed; its GameObject stays in the scene.
+		UnityEngine.Object.Destroy(self_.cameraIntroAnimation);
+
+		self_.lightCycle = (UnityEngine.Animation) UnityEngine.Object.Instantiate(pendingAnimation, self_.transform.position, self_.transform.rotation);
+		self_.CannabalizeCycle();
+
+		self_.initialCyclePosition = self_.rootJoint.position;
+		self_.lean = self_.lightCycle["lean"];
+		self_.lean.speed = (float) 0;
+		// Holds the lean at the middle of the clip so the cycle is centred before any state
+		// coroutine runs.
+		self_.lean.normalizedTime = (float) 0.5;
+
+		if (isIntro)
+		{
+			// After the intro the cycle plays landing, then blends into the frozen lean pose over
+			// 0.5 s.
+			self_.lightCycle.Play("landing");
+			self_.lightCycle.CrossFade("lean", (float) 0.5);
+		}
+
+		self_.lean.speed = (float) 0;
+		self_.groundSpeed = self_.initialGroundSpeed;
+
+		self_.ribbon.enabled = true;
+
+		// Passes the new cycle's root to any OnPoseReady handler on this GameObject; no receiver
+		// is required.
+		self_.SendMessage("OnPoseReady", self_.rootJoint, UnityEngine.SendMessageOptions.DontRequireReceiver);
+
+		self_.isLoadingOtherCharacter = false;
+	}
+
+	public void OnChangeState(
+			string state )
+	{
+		// Stopping every coroutine first leaves only one motion routine moving the cycle and
+		// camera; 'mode' and 'track' both drive off, and any other state leaves the cycle where it
+		// is.
+		StopAllCoroutines();
+
+		switch (state)
+		{
+		case "title":
+			StartCoroutine("DoCycle");
+			break;
+
+		case "genderColor":
+			StartCoroutine("DoSideview");
+			break;
+
+		case "mode":
+			StartCoroutine("DoDriveoff");
+			break;
+
+		case "track":
+			StartCoroutine("DoDriveoff");
+			break;
+
+		default:
+			break;
+		}
+	}
+
+	public System.Collections.IEnumerator DoCycle(
+		)
+	{
+		MainMenuFX self_ = this;
+		float cw;
+
+		float lastZ;
+		float dZ;
+
+		UnityEngine.Vector3 cyclePos;
+
+		while (true)
+		{
+			// Each pass picks a random target z in titleMinZ..titleMaxZ and drifts toward it for
+			// 2–3 s before picking again.
+			cw = UnityEngine.Random.Range(self_.titleMinZ, self_.titleMaxZ);
+
+			float time = UnityEngine.Random.Range((float) 2, (float) 3);
+			while ((double) time > 0.0)
+			{
+				lastZ = self_.rootJoint.position.z;
+				dZ = Ease.Towards(lastZ, cw, (float) 0.5) - lastZ;
+
+				// The lean follows the per-frame z step: the target is 0.5 - leanBias * dZ. With
+				// leanBias 30, a step of +0.01 aims for 0.2 and a step of -0.01 aims for 0.8, and
+				// the current value eases toward that target.
+				self_.lean.normalizedTime = Ease.Towards(self_.lean.normalizedTime, self_.leanBias * (float) -1 * dZ + (float) 0.5, (float) 0.95);
+
+				dZ = self_.rootJoint.position.z + dZ;
+				cyclePos = self_.rootJoint.position;
+				cyclePos.z = dZ;
+				self_.rootJoint.position = cyclePos;
+
+				time -= UnityEngine.Time.deltaTime;
+
+				self_.EaseCamera(self_.initialCameraPosition, self_.initialCameraRotation);
+				// Also rolls the cycle back into place if an earlier drive-off left it off to the
+				// side.
+				self_.ReturnCycleToInitialPosition();
+
+				yield return null;
+			}
+		}
+	}
+
+	public System.Collections.IEnumerator DoSideview(
+		)
+	{
+		MainMenuFX self_ = this;
+		// Runs for 1000 frames and then ends, leaving the camera and cycle wherever they reached.
+		for (int i = 0;
+				i < 1000;
+				i++)
+		{
+			self_.EaseCamera(self_.sideviewLocation.position, self_.sideviewLocation.rotation);
+
+			float cyclingPosZ = Ease.Towards(self_.rootJoint.position.z, self_.initialCyclePosition.z, (float) 0.75);
+			UnityEngine.Vector3 cyclePos = self_.rootJoint.position;
+			cyclePos.z = cyclingPosZ;
+			self_.rootJoint.position = cyclePos;
+
+			// Clamp01 keeps normalizedTime inside the clip while the lean returns to the middle.
+			self_.lean.normalizedTime = UnityEngine.Mathf.Clamp01(Ease.Towards(self_.lean.normalizedTime, (float) 0.5, (float) 0.95));
+
+			self_.ReturnCycleToInitialPosition();
+
+			yield return null;
+		}
+	}
+
+	public System.Collections.IEnumerator DoDriveoff(
+		)
+	{
+		MainMenuFX self_ = this;
+		for (int i = 0;
+				i < 1000;
+				i++)
+		{
+			self_.EaseCamera(self_.sideviewLocation.position, self_.sideviewLocation.rotation);
+
+			float cyclingPosZ = Ease.Towards(self_.rootJoint.position.z, self_.initialCyclePosition.z, (float) 0.75);
+			UnityEngine.Vector3 cyclePos = self_.rootJoint.position;
+			cyclePos.z = cyclingPosZ;
+			self_.rootJoint.position = cyclePos;
+
+			// Moves the cycle along +x at driveOffSpeed units per second; this routine never calls
+			// ReturnCycleToInitialPosition, so the cycle keeps moving away.
+			float cyclingPosX = self_.rootJoint.position.x + self_.driveOffSpeed * UnityEngine.Time.deltaTime;
+			cyclePos = self_.rootJoint.position;
+			cyclePos.x = cyclingPosX;
+			self_.rootJoint.position = cyclePos;
+			self_.lean.normalizedTime = UnityEngine.Mathf.Clamp01(Ease.Towards(self_.lean.normalizedTime, (float) 0.5, (float) 0.95));
+
+			yield return null;
+		}
+	}
+
+	public void EaseCamera(
+			UnityEngine.Vector3 p,
+			UnityEngine.Quaternion r )
+	{
+		cameraRoot.position = Ease.Towards(cameraRoot.position, p, cameraEaseRate);
+		cameraRoot.rotation = Ease.Towards(cameraRoot.rotation, r, cameraEaseRate);
+	}
+
+	public void ReturnCycleToInitialPosition(
+		)
+	{
+		// Being past the start in x means a drive-off ran, so the cycle is placed 10 units behind
+		// its start and then driven forward each frame. For example, driveOffSpeed 25 at 0.02 s
+		// frames gives 0.5 per frame, about 20 frames to return. The last clamp stops it exactly
+		// at the start, and within 0.1 of the start it is left alone.
+		if (rootJoint.position.x > initialCyclePosition.x)
+		{
+			float clampPos = initialCyclePosition.x - (float) 10;
+			UnityEngine.Vector3 iPos = rootJoint.position;
+			iPos.x = clampPos;
+			rootJoint.position = iPos;
+		}
+		else if (rootJoint.position.x < initialCyclePosition.x - 0.1F)
+		{
+			float driveOffX = rootJoint.position.x + driveOffSpeed * UnityEngine.Time.deltaTime;
+			UnityEngine.Vector3 driveoffPos = rootJoint.position;
+			driveoffPos.x = driveOffX;
+			rootJoint.position = driveoffPos;
+
+			if (rootJoint.position.x > initialCyclePosition.x)
+			{
+				UnityEngine.Vector3 iPos = rootJoint.position;
+				iPos.x = initialCyclePosition.x;
+				rootJoint.position = iPos;
+			}
+		}
+	}
+
+	public void LateUpdate(
+		)
+	{
+		// The ground slides in x by groundSpeed per second and wraps with %; for example, 49.9 +
+		// 0.2 gives 0.1 with groundMod 50, so the ground stays within one groundMod span.
+		float gx = (ground.position.x + groundSpeed * UnityEngine.Time.deltaTime) % groundMod;
+		UnityEngine.Vector3 gp = ground.position;
+		gp.x = gx;
+		ground.position = gp;
+		// frontWheelJoint is set only once Start has spawned the cycle, so this also skips the
+		// frames while Start is still waiting.
+		if (frontWheelJoint)
+		{
+			// wheelRot grows by wheelTurn degrees per second about x and is multiplied onto each
+			// wheel's current rotation.
+			wheelRot *= UnityEngine.Quaternion.Euler(wheelTurn * UnityEngine.Time.deltaTime, (float) 0, (float) 0);
+			frontWheelJoint.rotation = frontWheelJoint.rotation * wheelRot;
+			rearWheelJoint.rotation = rearWheelJoint.rotation * wheelRot;
+
+			// The ribbon's waypoints shift by the same x step as the ground, so the trail stays
+			// fixed against the moving floor.
+			ribbon.OffsetWaypoints(new UnityEngine.Vector3(groundSpeed * UnityEngine.Time.deltaTime, (float) 0, (float) 0));
+		}
+	}
+
+	public void Main(
+		)
+	{
+	}
+}

@@ -1,0 +1,69 @@
+using UnityEngine;
+
+[RequireComponent(typeof(Collider))]
+public class SpawnBlackGuard : MonoBehaviour {
+	public BlackGuard prefab;
+	public Transform optionalAlternateSpawnPosition;
+	public float onEnterProbability;
+	public float onExitProbability;
+	public int countLimit;
+	public AudioSource spawnSound;
+	public int maxRibbonLength;
+	public int kmPerLengthIncrease;
+	public int kmPerCountIncrease;
+	
+	public SpawnBlackGuard()
+	{
+		onEnterProbability = 0;
+		onExitProbability = 1;
+		countLimit = 3;
+	}
+	
+	public void Awake()
+	{
+		countLimit = Mathf.Min(countLimit, 3);
+		if(optionalAlternateSpawnPosition == null)
+			optionalAlternateSpawnPosition = transform;
+	}
+
+	public void OnTriggerEnter(Collider c)
+	{
+		if((( ( onEnterProbability >= Random.value) && (BlackGuardMgr.Inst.guards.Count < this.DetermineCountLimit())) && (c.name == "PlayerNeighborhood")))
+		{
+			this.Spawn(c);
+		}
+	}
+
+	public void OnTriggerExit(Collider c)
+	{
+		if((( ( onExitProbability >= Random.value) && (BlackGuardMgr.Inst.guards.Count < this.DetermineCountLimit())) && (c.name == "PlayerNeighborhood")))
+		{
+			this.Spawn(c);
+		}
+	}
+
+	public void Spawn(Collider c)
+	{
+		BlackGuard newGuard = null;
+		Ribbon ribbonComponent = null;
+		newGuard = ((BlackGuard) Instantiate(prefab, optionalAlternateSpawnPosition.position, optionalAlternateSpawnPosition.rotation) );
+		if(Game.Inst.SurvivalMode)
+		{
+			ribbonComponent = ((Ribbon) newGuard.GetComponent("Ribbon"));
+			float distance = TrackWorld.Inst.playerDistance/1000;
+			int dividend = checked((int) (distance / kmPerLengthIncrease));
+			print(distance);
+			if (checked(ribbonComponent.meshResolution + dividend) > maxRibbonLength) { ribbonComponent.meshResolution = maxRibbonLength; } else { ribbonComponent.meshResolution = checked(ribbonComponent.meshResolution + dividend); }
+		}
+		spawnSound.Play();
+	}
+
+	public int DetermineCountLimit()
+	{
+		if(Game.Inst.SurvivalMode)
+		{
+			int dividend = checked((int) (TrackWorld.Inst.playerDistance/1000/kmPerCountIncrease));
+			if (checked(countLimit + dividend) > 3) { return 3; } else { return checked(countLimit + dividend); }
+		} else { return countLimit; }
+	}
+}
