@@ -245,6 +245,17 @@ public class AnimationData : ScriptableObject
 		Quaternion mRotation;
 		Vector3 mSkew;
 
+		// Tooltip: Computes position, scale, rotation and skew from the public values
+		public void Prepare()
+		{
+			mPosition = new Vector3(x, y, 0);
+			mScale = new Vector3(scaleX, scaleY, 1);
+			mRotation = Quaternion.Euler(0, 0, degrees);
+			mSkew = new Vector3(skewXDegrees, skewYDegrees, 0);
+			hasRotation = degrees != 0;
+			hasSkew = skewXDegrees != 0 || skewYDegrees != 0;
+		}
+
 		// Tooltip: Calculates the matrix of this key frame
 		public bool GetMatrix(ref Matrix4x4 result)
 		{
@@ -386,6 +397,21 @@ public class AnimationData : ScriptableObject
 
 	// Tooltip: Returns total length of the animation
 	public float Length { get { return mLength; } }
+
+	// Tooltip: Prepares the key frames, the text styles and the layers when the asset is enabled
+	void OnEnable()
+	{
+		foreach (var layer in layers)
+		{
+			foreach (var keyFrame in layer.keyFrames)
+			{
+				keyFrame.Prepare();
+				mLength = Mathf.Max(mLength, keyFrame.time);
+			}
+			layer.text.Initialize();
+			layer.enabled = true;
+		}
+	}
 
 	// Tooltip: Returns the layer with the given id, or null
 	public Layer FindLayer(string id)

@@ -11,7 +11,7 @@ public class CustomizationMgr : MonoBehaviour {
 
  public enum Gender { Male, Female };
 
- public enum RenderMode { Normal, HD };
+ public enum RenderMode { Normal, HD, Stereo3D };
 
  private const int GenderBitIndex = 0;
 

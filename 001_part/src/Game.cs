@@ -242,16 +242,14 @@ public class Game : MonoBehaviour
         GameObject.DontDestroyOnLoad( this );
         
         if (UnityEngine.Application.isEditor)
-        {
             ComputeGameData((LightCyclePublishData)ResourceMgr.Inst.publishData);
-            if (cachedModData.Length == mods.Count)
-            {
-                for (int i = 0; i < cachedModData.Length; ++i) {
-                    mods[i].data = cachedModData[i];
-                }
-            } else {
-                UnityEngine.Debug.LogWarning("Cached Mod Data Inconsistency");
+        if (cachedModData.Length == mods.Count)
+        {
+            for (int i = 0; i < cachedModData.Length; ++i) {
+                mods[i].data = cachedModData[i];
             }
+        } else {
+            UnityEngine.Debug.LogWarning("Cached Mod Data Inconsistency");
         }
         
         mAttribRegistry = new Dictionary<string, string>();

@@ -92,8 +92,66 @@ public class Ribbon : MonoBehaviour
         roots.bottomEnd.parent = mChasis;
     }
 
+    void OnPoseReady(Transform pose)
+    {
+        RerootChasis(pose.Find(CycleFX.ChasisName));
+        mCurrWaypoint = mChasis.position;
+
+        mRibbonRoot = new GameObject("Ribbon").transform;
+        mMesh = new Mesh();
+        mRibbonRoot.gameObject.AddComponent<MeshFilter>().mesh = mMesh;
+        mMeshRenderer = mRibbonRoot.gameObject.AddComponent<MeshRenderer>();
+        mMeshRenderer.material = ribbonMaterial;
+        GameObject top = new GameObject("RibbonTop");
+        top.transform.parent = mRibbonRoot;
+        mTop = new Mesh();
+        top.AddComponent<MeshFilter>().mesh = mTop;
+        top.AddComponent<MeshRenderer>().material = ribbonMaterial;
+
+        mVerts = new Vector3[2 * meshResolution];
+        mUV = new Vector2[2 * meshResolution];
+        mFaces = new int[6 * (meshResolution - 1)];
+        for (int i = 0; i < meshResolution; ++i)
+        {
+            mUV[i + i] = new Vector2((float)i / (meshResolution - 1), 0);
+            mUV[i + i + 1] = new Vector2((float)i / (meshResolution - 1), 1);
+        }
+        for (int i = 0; i < meshResolution - 1; ++i)
+        {
+            mFaces[6 * i] = i + i;
+            mFaces[6 * i + 1] = mFaces[6 * i + 4] = i + i + 1;
+            mFaces[6 * i + 2] = mFaces[6 * i + 3] = i + i + 2;
+            mFaces[6 * i + 5] = i + i + 3;
+        }
+        mMesh.vertices = mTop.vertices = mVerts;
+        mMesh.uv = mTop.uv = mUV;
+        mMesh.triangles = mTop.triangles = mFaces;
+
+        mBreadcrumbCount = meshResolution - 2;
+        mBreadcrumbs = new Breadcrumb[mBreadcrumbCount];
+        for (int i = 0; i < mBreadcrumbCount; ++i)
+        {
+            mBreadcrumbs[i] = new Breadcrumb(roots.topEnd.position, roots.bottomEnd.position, thickness * mChasis.right);
+            if (breadcrumbMaterial && i < mBreadcrumbCount - 1 - tailBreadcrumbIgnoreCount)
+            {
+                GameObject box = new GameObject("Breadcrumb");
+                box.tag = "Ribbon";
+                box.transform.parent = mRibbonRoot;
+                box.transform.position = roots.bottomEnd.position;
+                mBreadcrumbs[i].boxRoot = box.transform;
+                mBreadcrumbs[i].boxCollider = box.AddComponent<BoxCollider>();
+                mBreadcrumbs[i].boxCollider.isTrigger = true;
+                mBreadcrumbs[i].boxCollider.material = breadcrumbMaterial;
+                mBreadcrumbs[i].boxCollider.size = new Vector3(metersBetweenBreadcrumbs, (roots.topEnd.position - roots.bottomEnd.position).magnitude, 0.5f);
+            }
+        }
+
+        SendMessage("OnRibbonReady", SendMessageOptions.DontRequireReceiver);
+    }
+
     void FixedUpdate()
     {
+        if (mBreadcrumbs == null) return;
         Vector3 d = mChasis.position - mCurrWaypoint;
         if (d.sqrMagnitude > metersBetweenBreadcrumbs * metersBetweenBreadcrumbs)
         {

@@ -387,7 +387,7 @@ public partial class TrackWorld : MonoBehaviour
 			bool changed = false;
 			foreach (var unlocked in Game.Inst.CurrTrack.unlocks)
 			{
-				changed |= UnlockMgr.Inst.UnlockTrack(unlocked);
+				changed |= UnlockMgr.Inst.UnlockTrack(unlocked, true);
 			}
 			
 			if (changed)

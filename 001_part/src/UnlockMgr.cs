@@ -55,7 +55,7 @@ public class UnlockMgr : MonoBehaviour
         }
     }
 
-    public IEnumerator<TrackPair> FindAllUnlockedTrackPairs {
+    public IEnumerable<TrackPair> FindAllUnlockedTrackPairs {
         get {
             TrackPair pair;
             List<TrackPair> pairs = new List<TrackPair>(Game.Inst.TrackCount);
@@ -82,7 +82,7 @@ public class UnlockMgr : MonoBehaviour
                 if (xi > yi) return 1;
                 return 0;
             });
-            return pairs.GetEnumerator();
+            return pairs;
         }
     }
 
@@ -139,7 +139,7 @@ public class UnlockMgr : MonoBehaviour
 
     public void FromJson(ArrayList unlocked)
     {
-        foreach (double dubLevelId in unlocked) {
+        foreach (object dubLevelId in unlocked) {
             int levelId = Convert.ToInt32(dubLevelId);
 
             foreach (Game.Track track in Game.Inst.AllTracks) {

@@ -183,21 +183,21 @@ public class MainMenuUI : MonoBehaviour {
 					break;
 				
 				case "Btn_ColorBlue":
-					CustomizationMgr.Inst.SetGlowColor(CustomizationMgr.GlowColor.Blue);
+					CustomizationMgr.Inst.SetGlowColor(0);
 					if (CustomizationMgr.Inst.EnableBlackGuard(false)) {
 						yield return StartCoroutine(menuFX.LoadModel());
 					}
 					break;
 				
 				case "Btn_ColorOrange":
-					CustomizationMgr.Inst.SetGlowColor(CustomizationMgr.GlowColor.Orange);
+					CustomizationMgr.Inst.SetGlowColor(1);
 					if (CustomizationMgr.Inst.EnableBlackGuard(false)) {
 						yield return StartCoroutine(menuFX.LoadModel());
 					}
 					break;
 					
 				case "Btn_ColorGreen":
-					CustomizationMgr.Inst.SetGlowColor(CustomizationMgr.GlowColor.Green);
+					CustomizationMgr.Inst.SetGlowColor(2);
 					if (CustomizationMgr.Inst.EnableBlackGuard(false)) {
 						yield return StartCoroutine(menuFX.LoadModel());
 					}

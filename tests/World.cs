@@ -1,0 +1,42 @@
+// Starts the game through the example's host, with the site's saved data in a folder of its own.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+static class World
+{
+    public static string SaveFile;
+
+    public static void Boot(bool editor = false, string track = null, bool keepSave = false)
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "lightcycle-tests");
+        Directory.CreateDirectory(dir);
+        SaveFile = Path.Combine(dir, "save.json");
+        if (!keepSave) File.Delete(SaveFile);
+        string config = Path.Combine(dir, "api.cfg");
+        File.WriteAllText(config, "storage=save.json\nusername=tester\nuserId=42\n");
+        Example.Boot(editor, track, config);
+    }
+
+    public static void Frames(int n) { Example.Step(n); }
+
+    // Steps until the condition holds; fails after the given number of frames.
+    public static void Until(Func<bool> condition, int frames = 1200)
+    {
+        for (int i = 0; i < frames && !condition(); ++i) Example.Step();
+        Assert.True(condition(), "condition not reached in " + frames + " frames");
+    }
+
+    public static bool Shows(string id) { return Host.Screen.Any(d => d.texture == id || d.text == id); }
+
+    public static void Click(string id)
+    {
+        Until(() => Shows(id));
+        Assert.True(Host.Click(id));
+        Frames(2);
+    }
+}
