@@ -26,7 +26,7 @@ public static class Example
 
     // The tracks and their mods, as the editor's publish data names them.
     static readonly TrackMod.Data[] Mods = {
-        ModData("Straight_A", 1, 3), ModData("Straight_B", 1, 3), ModData("Straight_C", 1, 3),
+        ModData("Straight_A", 1, 8), ModData("Straight_B", 1, 8), ModData("Straight_C", 1, 8),
         ModData("Arena_A", 4, 4), ModData("Arena_B", 4, 4) };
 
     static TrackMod.Data ModData(string id, int width, int length)
@@ -185,8 +185,8 @@ public static class Example
             "SurvivalImage", "Txt_TitleSimulation", "Txt_TitleSurvival", "Txt_BlurbSimulation", "Txt_BlurbSurvival"));
         var track = Ui<TrackUI>("Track", Gui("Track", 0.5f, "Btn_LeftArrow", "Btn_RightArrow", "Btn_BackArrow", "Btn_Go",
             "Btn_TrackSelected", "Btn_Track1", "Btn_Track2", "Btn_Track3", "Btn_Track4", "Txt_TrackTitle", "Txt_TrackDescription", "Txt_EasyDifficulty"));
-        track.unlockedTrackImages = Enumerable.Range(1, 4).Select(i => Tex("")).ToArray();
-        track.lockedTrackImage = Tex("");
+        track.unlockedTrackImages = Enumerable.Range(1, 4).Select(i => Tex("Btn_Track" + i)).ToArray();
+        track.lockedTrackImage = Tex("LockedTrack");
         track.frameSteps = new[] { 0.1f, 0.2f, 0.3f, 0.4f };
         track.frameStart = 0.1f;
         P["track"] = track;
@@ -201,7 +201,7 @@ public static class Example
         var pause = Ui<PauseUI>("Pause", Gui("Pause", 0.5f, "Btn_Resume", "Btn_Restart", "Btn_Options", "Btn_MainMenu"));
         P["pause"] = pause;
         P["confirm"] = Ui<ConfirmUI>("Confirm", Gui("Confirm", 1, "Txt_Confirm", "Btn_Yes", "Btn_No"));
-        var hud = Ui<HudUI>("Hud", Gui("Hud", 3, "HUD_EnergyBar", "HUD_SpeedBarFill", "Txt_MPH_Num", "Txt_TimeLabel", "Txt_TimeMinute",
+        var hud = Ui<HudUI>("Hud", Gui("Hud", 1, "HUD_EnergyBar", "HUD_SpeedBarFill", "Txt_MPH_Num", "Txt_TimeLabel", "Txt_TimeMinute",
             "Txt_TimeColon", "Txt_TimeSecond", "Txt_TimeMillisecond", "Txt_ScoreNum", "Btn_Mute", "Btn_MuteOff", "Btn_FullScreenIcon", "Btn_Pause"));
         hud.pauseGuiPrefab = pause;
         P["hud"] = hud;
