@@ -362,13 +362,13 @@ public static class Example
             return o; };
         data.tracks.Add(new LightCyclePublishData.Track { id = "UrbanEasy", levelId = 1, orderId = 1, unlockedBy = "", survivalSiblingOf = "",
             rootScene = root("UrbanEasy"), mods = new List<Object> { scenes["Straight_A"], scenes["Straight_B"], scenes["Straight_C"] } });
-        data.tracks.Add(new LightCyclePublishData.Track { id = "UrbanHard", levelId = 3, orderId = 2, unlockedBy = "UrbanEasy", survivalSiblingOf = "",
+        data.tracks.Add(new LightCyclePublishData.Track { id = "UrbanHard", levelId = 3, orderId = 3, unlockedBy = "UrbanEasy", survivalSiblingOf = "",
             unlockedByDefault = false, rootScene = root("UrbanHard"), mods = new List<Object> { scenes["Straight_C"], scenes["Straight_A"], scenes["Straight_B"] } });
         data.survivalTracks.Add(new LightCyclePublishData.SurvivalTrack { id = "UrbanSurvivalEasy", levelId = 2, orderId = 1, unlockedBy = "",
             survivalSiblingOf = "UrbanEasy", unlockedByDefault = false, rootScene = root("UrbanSurvivalEasy"),
             mods = new List<Object> { scenes["Straight_A"], scenes["Straight_B"] },
             lazyMods = new List<Object> { scenes["Straight_C"] }, minimumConcurrent = 3, maximumConcurrent = 6, bufferingComplete = 4 });
-        data.arenaTracks.Add(new LightCyclePublishData.ArenaTrack { id = "ArenaEasy", levelId = 4, orderId = 3, unlockedBy = "", survivalSiblingOf = "",
+        data.arenaTracks.Add(new LightCyclePublishData.ArenaTrack { id = "ArenaEasy", levelId = 4, orderId = 2, unlockedBy = "", survivalSiblingOf = "",
             rootScene = root("ArenaEasy"), mods = new List<Object> { scenes["Arena_A"], scenes["Arena_B"] }, numLaps = 3 });
         data.RegenerateProducts();
         foreach (var id in new[] { "common.assetBundle", "femaleCycle-mainMenu", "blackGuard-mainMenu" })
@@ -488,6 +488,8 @@ public static class Example
         floor.AddComponent<TrackFloorFX>();
         Obj("LightCycle", scenery).AddComponent<Rigidbody>().isKinematic = true;
         Obj("Nudge", scenery).AddComponent<NudgeOnStart>();
+        Obj("HDOnly", scenery).AddComponent<RenderModeFX>().restrictTo = CustomizationMgr.RenderMode.HD;
+        Obj("Stereo3DOnly", scenery).AddComponent<RenderModeFX>();
     }
 
     // A track mod: its locations, its flow-field nodes along the middle and its track items.

@@ -10,6 +10,7 @@ using Xunit;
 static class World
 {
     public static string SaveFile;
+    public static StringWriter Out;
 
     public static void Boot(bool editor = false, string track = null, bool keepSave = false)
     {
@@ -19,8 +20,22 @@ static class World
         if (!keepSave) File.Delete(SaveFile);
         string config = Path.Combine(dir, "api.cfg");
         File.WriteAllText(config, "storage=save.json\nusername=tester\nuserId=42\n");
+        Out = new StringWriter();
+        Console.SetOut(Out);
         Example.Boot(editor, track, config);
     }
+
+    // Boots as the player, waits for the title, then loads the track as the mode screen does.
+    public static TrackWorld Race(string track, TrackWorld.State until = TrackWorld.State.Racing)
+    {
+        Boot();
+        Until(() => Shows("Btn_Play"));
+        Game.Inst.LoadTrack(track);
+        Until(() => TrackWorld.Inst && TrackWorld.Inst.state == until, 2400);
+        return TrackWorld.Inst;
+    }
+
+    public static GameObject Player { get { return GameObject.Find("PlayerCycle"); } }
 
     public static void Frames(int n) { Example.Step(n); }
 
@@ -36,6 +51,7 @@ static class World
     public static void Click(string id)
     {
         Until(() => Shows(id));
+        Frames(40);
         Assert.True(Host.Click(id));
         Frames(2);
     }
