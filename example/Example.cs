@@ -169,6 +169,7 @@ public static class Example
 
         P["notify"] = Ui<UnlockUI>("Notification", Gui("Notification", 0.5f, "Txt_TrackUnlocked", "Txt_ClusCircuit"));
         Get<UnlockUI>("notify").duration = 2;
+        Get<AnimationFX>("notify").instanceData = true;
         var popup = Obj("PointsPopup").AddComponent<GuiPopupFX>();
         popup.verticalScrollSpeed = -40; popup.fadingSpeed = 1;
         P["popup"] = popup;
@@ -200,7 +201,7 @@ public static class Example
         P["countdown"] = Ui<AnimationFX>("CountDown", Gui("CountDown", 3, "Txt_Countdown"));
         var pause = Ui<PauseUI>("Pause", Gui("Pause", 0.5f, "Btn_Resume", "Btn_Restart", "Btn_Options", "Btn_MainMenu"));
         P["pause"] = pause;
-        P["confirm"] = Ui<ConfirmUI>("Confirm", Gui("Confirm", 1, "Txt_Confirm", "Btn_Yes", "Btn_No"));
+        pause.confirmGuiPrefab = Ui<ConfirmUI>("Confirm", Gui("Confirm", 1, "Txt_Confirm", "Btn_Yes", "Btn_No"));
         var hud = Ui<HudUI>("Hud", Gui("Hud", 1, "HUD_EnergyBar", "HUD_SpeedBarFill", "Txt_MPH_Num", "Txt_TimeLabel", "Txt_TimeMinute",
             "Txt_TimeColon", "Txt_TimeSecond", "Txt_TimeMillisecond", "Txt_ScoreNum", "Btn_Mute", "Btn_MuteOff", "Btn_FullScreenIcon", "Btn_Pause"));
         hud.pauseGuiPrefab = pause;

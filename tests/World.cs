@@ -46,6 +46,8 @@ static class World
         Assert.True(condition(), "condition not reached in " + frames + " frames");
     }
 
+    public static string Dump() { return string.Join(" | ", Host.Screen.Select(d => d.texture ?? d.text)); }
+
     public static bool Shows(string id) { return Host.Screen.Any(d => d.texture == id || d.text == id); }
 
     public static void Click(string id)

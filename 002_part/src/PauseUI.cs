@@ -6,6 +6,7 @@ public class PauseUI : MonoBehaviour {
 	float prevTimeScale;
 	
 	private AnimationFX anim;
+	public ConfirmUI confirmGuiPrefab;
 	
 	public PauseUI() {
 		isDone = false;
@@ -50,7 +51,7 @@ public class PauseUI : MonoBehaviour {
 			case "Btn_Options":
 				break;
 			case "Btn_MainMenu":
-				Game.Inst.ReturnToTrackMenu(false, TrackWorld.Inst.Score);
+				Instantiate(confirmGuiPrefab);
 				break;
 			default:
 				break;

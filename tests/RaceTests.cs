@@ -1,0 +1,84 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class RaceTests
+{
+    static CycleActuator Actuator { get { return World.Player.GetComponent<CycleActuator>(); } }
+
+    [Fact]
+    public void SimulationRaceIsWonWithItsBonusWinScreenUnlockAndSiteReports()
+    {
+        World.Boot();
+        World.Until(() => World.Shows("Btn_Play"));
+        Game.Inst.LoadTrack("UrbanEasy");
+        World.Until(() => TrackWorld.Inst && TrackWorld.Inst.state == TrackWorld.State.Loading);
+        World.Until(() => World.Shows("Btn_Pause") || Host.Screen.Any(d => d.text != null && d.text.StartsWith("Tip")));
+        var camera = Camera.main.transform;
+        World.Until(() => TrackWorld.Inst.state == TrackWorld.State.PanningOverScene);
+        World.Frames(10);
+        Assert.Equal(15, camera.position.y, 1);
+        World.Until(() => TrackWorld.Inst.state == TrackWorld.State.CountingDown);
+        World.Until(() => World.Shows("Btn_Pause"));
+        Host.SetAxis("Vertical", 1);
+        World.Until(() => TrackWorld.Inst.state == TrackWorld.State.EndingFlourish, 2400);
+        Assert.True(TrackWorld.Inst.HasWon);
+        Assert.True(TrackWorld.Inst.winBonus > 40000);
+        World.Until(() => Object.FindObjectOfType(typeof(GuiPopupFX)));
+        float t = TrackWorld.Inst.playerTime;
+        string time = ((int)t).ToString("00") + "." + ((int)((t - (int)t) * 100)).ToString("00");
+        Assert.True(World.Shows("Track complete") && World.Shows("00:" + time) && World.Shows("E") && World.Shows("0"), World.Dump() + " " + time);
+        Assert.Contains(Host.Screen, d => d.text == "2/" + TrackWorld.Inst.collectiblesSpawned);
+        Assert.True(World.Shows(HudUI.MakeIntoScore(TrackWorld.Inst.Score)));
+        Assert.True(Game.Inst.FindTrack("UrbanHard").isUnlocked);
+        Assert.Contains("\"3\"", File.ReadAllText(World.SaveFile));
+        World.Until(() => World.Shows("Urban Rush"));
+        int score = TrackWorld.Inst.Score;
+        World.Click("Btn_MainMenu");
+        World.Until(() => World.Shows("Btn_Track3"));
+        Assert.Contains("[site] startGame level=1 score=0", World.Out.ToString());
+        Assert.Contains("[site] endLevel level=1 score=" + score, World.Out.ToString());
+        Assert.Contains("[site] endGame level=1 score=" + score, World.Out.ToString());
+        Assert.Equal(1, Time.timeScale);
+    }
+
+    [Fact]
+    public void SurvivalAttachesModsWithoutOverlapBuffersAndShowsDistance()
+    {
+        World.Boot();
+        World.Until(() => World.Shows("Btn_Play"));
+        Game.Inst.LoadTrack("UrbanSurvivalEasy");
+        World.Until(() => World.Shows("Loading the track..."), 2400);
+        World.Until(() => TrackWorld.Inst.state == TrackWorld.State.Racing, 2400);
+        Assert.True(World.Shows("Distance"));
+        Host.SetAxis("Vertical", 1);
+        World.Until(() => TrackWorld.Inst.NextModIndex > 8, 2400);
+        var mods = Object.FindObjectsOfType(typeof(TrackMod)).Cast<TrackMod>().ToList();
+        Assert.True(mods.Count >= 3);
+        foreach (var a in mods)
+            foreach (var b in mods)
+                Assert.True(a == b || a.Bounds.IsDisjoint(b.Bounds));
+        float km = TrackWorld.Inst.playerDistance / 1000;
+        Assert.True(World.Shows(((int)km).ToString()) && World.Shows(((int)((km - (int)km) * 100)).ToString("00")), World.Dump());
+    }
+
+    [Fact]
+    public void ArenaCountsLapsShowsTheBannerAndEndsAfterTheLast()
+    {
+        var world = World.Race("ArenaEasy");
+        var mods = Object.FindObjectsOfType(typeof(TrackMod)).Cast<TrackMod>().OrderBy(m => m.Index).ToArray();
+        for (int lap = 1; lap <= 3; ++lap)
+        {
+            foreach (var mod in new[] { mods[1], mods[0] })
+            {
+                World.Player.transform.position = mod.playerStartLocation.position + new Vector3(0, 0, 40);
+                World.Frames(3);
+            }
+            Assert.Equal(lap, world.currentLap);
+            if (lap < 3) World.Until(() => World.Shows("Lap") && World.Shows((lap + 1).ToString()));
+        }
+        World.Until(() => world.state == TrackWorld.State.EndingFlourish);
+        Assert.True(world.HasWon);
+    }
+}
