@@ -1,0 +1,73 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class RidingTests
+{
+    static CycleActuator Actuator { get { return World.Player.GetComponent<CycleActuator>(); } }
+
+    [Fact]
+    public void CycleRidesSteersJumpsBrakesAndTrailsItsRibbon()
+    {
+        World.Race("UrbanEasy");
+        var player = World.Player.transform;
+        Host.SetAxis("Vertical", 1);
+        World.Frames(60);
+        float fast = Actuator.output.speed;
+        Assert.True(fast > 70);
+        Assert.True(player.GetComponent<CycleSFX>().accelerateSound.isPlaying || player.GetComponent<CycleSFX>().topSpeedSound.isPlaying);
+        Assert.True((Camera.main.transform.position - player.position).magnitude < 20);
+        var wheel = player.Find("PoseRoot/MalePose(Clone)/" + CycleFX.FrontWheelName);
+        Quaternion spin = wheel.localRotation;
+        Assert.Contains(GameObject.FindObjectsOfType(typeof(BoxCollider)).Cast<BoxCollider>(),
+            b => b.CompareTag("Ribbon") && b.transform.position.z < player.position.z - 5);
+
+        Host.SetButton("KeyboardX", true);
+        World.Frames(2);
+        Assert.Equal(player.Find("CameraReverseLocation").position, Camera.main.transform.position);
+        Host.SetButton("KeyboardX", false);
+        Assert.NotEqual(spin, wheel.localRotation);
+
+        Host.SetAxis("Horizontal", 1);
+        World.Frames(30);
+        Assert.True(player.eulerAngles.y > 2 && player.eulerAngles.y < 90);
+        Host.SetAxis("Horizontal", 0);
+
+        World.Until(() => !Actuator.output.isBoosting, 300);
+        Host.SetButton("KeyboardSpace", true);
+        World.Until(() => player.position.y > 1, 60);
+        Host.SetButton("KeyboardSpace", false);
+        World.Until(() => Actuator.output.isGrounded, 300);
+
+        Host.SetButton("LeftCtrl", true);
+        World.Frames(60);
+        Assert.True(Actuator.output.isBreaking && Actuator.output.speed < fast - 10);
+    }
+
+    [Fact]
+    public void FlowFieldTurnsACycleThatFacesAcrossTheTrackBack()
+    {
+        World.Race("UrbanEasy");
+        var body = World.Player.GetComponent<Rigidbody>();
+        body.MoveRotation(Quaternion.Euler(0, 100, 0));
+        World.Frames(20);
+        Assert.True(Vector3.Dot(body.transform.forward, Vector3.forward) > 0.1f);
+        Assert.True(World.Player.GetComponent<Vehicle>().sampler.hasSample);
+    }
+
+    [Fact]
+    public void CrossingARibbonDrainsEnergyAndShowsTheDamageColour()
+    {
+        World.Race("UrbanEasy");
+        var player = World.Player.transform;
+        var ribbon = new GameObject("OtherRibbon") { tag = "Ribbon" };
+        ribbon.AddComponent<BoxCollider>().isTrigger = true;
+        ribbon.GetComponent<BoxCollider>().size = new Vector3(10, 3, 10);
+        ribbon.transform.position = player.position;
+        World.Frames(4);
+        Assert.True(World.Player.GetComponent<RibbonSensor>().IsColliding);
+        Assert.True(CycleStatus.Inst.energy < 1);
+        var hud = (HudUI)Object.FindObjectOfType(typeof(HudUI));
+        Assert.Equal(hud.damageEnergyColor, hud.GetComponent<AnimationFX>()["HUD_EnergyBar"].tintMod);
+    }
+}
