@@ -126,7 +126,7 @@ public class HudUI : MonoBehaviour {
 				btnMute.enabled = ! btnMute.enabled;
 				btnMuteOff.enabled = ! btnMuteOff.enabled;
 			}
-		if ( anim.Clicked ( "Btn_Pause" ) || CyteraMgr.Inst.wantsPause || Input.GetKeyDown ( KeyCode.P ) || Input.GetKeyDown ( KeyCode.Escape ) )
+		if ( anim.Clicked ( "Btn_Pause" ) || ( CyteraMgr.Inst.wantsPause && !isPaused ) || Input.GetKeyDown ( KeyCode.P ) || Input.GetKeyDown ( KeyCode.Escape ) )
 			if( !isPaused ) {
 				isPaused = true;
 				pauseGui = (PauseUI) Instantiate( pauseGuiPrefab );
