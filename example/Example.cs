@@ -477,7 +477,9 @@ public static class Example
         Obj("Lerp", scenery).AddComponent<PositionLerp>().changeInPosition = Vector3.up;
         Obj("Rotate", scenery).AddComponent<Rotate>().speedFactor = 45;
         Obj("LookAt", scenery).AddComponent<LookAtFX>().target = a;
-        Obj("Scroll", scenery).AddComponent<ScrollingTextureFX>().material = new Material("");
+        var scroll = Obj("Scroll", scenery).AddComponent<ScrollingTextureFX>();
+        scroll.material = new Material("");
+        scroll.offset = new Vector2(1, 0);
         Obj("Smoke", scenery).AddComponent<WaitAndDestroy>().seconds = 2;
         var path = Obj("Path", scenery).AddComponent<PathFX>();
         path.nodes = new[] { a, b };

@@ -1,0 +1,71 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class ItemTests
+{
+    static void RideTo(Transform target)
+    {
+        var player = World.Player.transform;
+        player.position = target.position - 3 * player.forward;
+        World.Frames(3);
+    }
+
+    static Transform NextMod()
+    {
+        return Object.FindObjectsOfType(typeof(TrackMod)).Cast<TrackMod>().First(m => m.Index == TrackWorld.Inst.CurrentMod.Index + 1).transform;
+    }
+
+    [Fact]
+    public void CollectablesBoostAndRechargeTilesAndTrafficActOnTheCycle()
+    {
+        World.Race("UrbanEasy");
+        var mod = NextMod();
+        int score = TrackWorld.Inst.Score, collected = TrackWorld.Inst.collectiblesCollected;
+        RideTo(mod.Find("CollectableSpot/Collectable"));
+        Assert.Equal(score + 1000, TrackWorld.Inst.Score);
+        Assert.Equal(collected + 1, TrackWorld.Inst.collectiblesCollected);
+        Assert.True(World.Player.GetComponent<CycleCollectableFX>().emitterPrefab.particleCount > 0);
+        World.Frames(1);
+        Assert.Null(mod.Find("CollectableSpot/Collectable"));
+
+        RideTo(mod.Find("BoostTile"));
+        Assert.True(World.Player.GetComponent<CycleActuator>().output.isBoosting);
+        Assert.True(mod.Find("BoostTile").GetComponent<BoostTile>().boostSound.isPlaying);
+
+        CycleStatus.Inst.DrainEnergy(0.5f);
+        RideTo(mod.Find("RechargeTile"));
+        Assert.Equal(0.65f, CycleStatus.Inst.energy, 3);
+
+        RideTo(mod.Find("SpawnCivilianTraffic"));
+        var car = (CivilianTraffic)Object.FindObjectOfType(typeof(CivilianTraffic));
+        Assert.Equal(1, CivilianTrafficMgr.inst.currentCivilianTraffic);
+        World.Frames(30);
+        Assert.True(car.rigidbody.velocity.z < -5);
+        Assert.Equal(0.5f, CycleStatus.Inst.energy, 3);
+    }
+
+    [Fact]
+    public void SurvivalCollectablesComeBack()
+    {
+        World.Race("UrbanSurvivalEasy");
+        var spot = NextMod().Find("CollectableSpot");
+        RideTo(spot.Find("Collectable"));
+        Assert.Equal(500, TrackWorld.Inst.Score);
+        Assert.False(spot.Find("Collectable").gameObject.activeSelf);
+        World.Until(() => spot.Find("Collectable").gameObject.activeSelf, 600);
+    }
+
+    [Fact]
+    public void WinningFlawlesslyWithEverythingCollectedUnlocksAchievements()
+    {
+        World.Race("UrbanEasy");
+        TrackWorld.Inst.collectiblesCollected = TrackWorld.Inst.collectiblesSpawned;
+        Host.SetAxis("Vertical", 1);
+        World.Until(() => World.Shows("No damage taken"), 2400);
+        World.Until(() => World.Shows("All collectibles gathered") || World.Shows("All black guards derezzed"), 2400);
+        string site = World.Out.ToString();
+        Assert.Contains("[site] submitGameEvent Gathered All Collectibles", site);
+        Assert.Contains("[site] submitGameEvent No Damage Taken", site);
+    }
+}
