@@ -421,7 +421,7 @@ public static class Example
 
     static void BuildMainMenu()
     {
-        var cam = MainCamera(0, 2, -8);
+        MainCamera(0, 2, -8);
         var menu = Obj("MainMenu");
         var fx = menu.AddComponent<AnimationFX>();
         fx.data = Get<AnimationFX>("menu").data;

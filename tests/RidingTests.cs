@@ -17,6 +17,9 @@ public class RidingTests
         Assert.True(fast > 70);
         Assert.True(player.GetComponent<CycleSFX>().accelerateSound.isPlaying || player.GetComponent<CycleSFX>().topSpeedSound.isPlaying);
         Assert.True((Camera.main.transform.position - player.position).magnitude < 20);
+        var sampler = player.GetComponent<Vehicle>().sampler;
+        Assert.True(sampler.hasSample && sampler.polePosition > TrackWorld.Inst.CurrentMod.Index);
+        Assert.Equal(0.5f, sampler.smoothedParam.v, 2);
         var wheel = player.Find("PoseRoot/MalePose(Clone)/" + CycleFX.FrontWheelName);
         Quaternion spin = wheel.localRotation;
         Assert.Contains(GameObject.FindObjectsOfType(typeof(BoxCollider)).Cast<BoxCollider>(),
@@ -30,7 +33,7 @@ public class RidingTests
 
         Host.SetAxis("Horizontal", 1);
         World.Frames(30);
-        Assert.True(player.eulerAngles.y > 2 && player.eulerAngles.y < 90);
+        Assert.True(player.rotation.eulerAngles.y > 2 && player.rotation.eulerAngles.y < 90);
         Host.SetAxis("Horizontal", 0);
 
         World.Until(() => !Actuator.output.isBoosting, 300);

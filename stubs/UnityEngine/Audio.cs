@@ -9,8 +9,7 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float time, pitch = 1, volume = 1;
-        public bool loop;
+        public float time, pitch = 1;
         bool mPlaying;
 
         public bool isPlaying { get { return mPlaying && clip != null; } }
@@ -22,9 +21,7 @@ namespace UnityEngine
         {
             if (!isPlaying || AudioListener.pause) return;
             time += Time.unscaledDeltaTime;
-            if (time < clip.length) return;
-            if (loop && clip.length > 0) time %= clip.length;
-            else Stop();
+            if (time >= clip.length) Stop();
         }
     }
 

@@ -31,7 +31,6 @@ namespace UnityEngine
         public virtual string name { get { return mName; } set { mName = value; } }
         public HideFlags hideFlags;
 
-        public int GetInstanceID() { return mId; }
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
         public override bool Equals(object o) { return ReferenceEquals(this, o) || (o == null && mDestroyed); }
         public override int GetHashCode() { return mId; }
@@ -103,9 +102,6 @@ namespace UnityEngine
         public Animation animation { get { return GetComponent<Animation>(); } }
         public AudioSource audio { get { return GetComponent<AudioSource>(); } }
         public ParticleEmitter particleEmitter { get { return GetComponent<ParticleEmitter>(); } }
-        public Collider collider { get { return GetComponent<Collider>(); } }
-        public Renderer renderer { get { return GetComponent<Renderer>(); } }
-        public Camera camera { get { return GetComponent<Camera>(); } }
     }
 
     public class Behaviour : Component
@@ -137,7 +133,6 @@ namespace UnityEngine
         readonly Transform mTransform;
 
         public string tag = "Untagged";
-        public int layer;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name)
@@ -154,14 +149,6 @@ namespace UnityEngine
         public bool activeInHierarchy
         {
             get { return mActiveSelf && !mDestroyed && (mTransform.parent == null || mTransform.parent.gameObject.activeInHierarchy); }
-        }
-        public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
-
-        public void SetActive(bool value)
-        {
-            if (mActiveSelf == value) return;
-            mActiveSelf = value;
-            Engine.SyncTree(this);
         }
         public void SetActiveRecursively(bool value)
         {
@@ -226,8 +213,6 @@ namespace UnityEngine
         public Animation animation { get { return GetComponent<Animation>(); } }
         public AudioSource audio { get { return GetComponent<AudioSource>(); } }
         public ParticleEmitter particleEmitter { get { return GetComponent<ParticleEmitter>(); } }
-        public Collider collider { get { return GetComponent<Collider>(); } }
-        public Renderer renderer { get { return GetComponent<Renderer>(); } }
     }
 
     public class Transform : Component, IEnumerable
@@ -266,7 +251,6 @@ namespace UnityEngine
         {
             get { return mParent == null ? mScale : Vector3.Scale(mParent.lossyScale, mScale); }
         }
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 
         public Vector3 forward { get { return rotation * Vector3.forward; } }
         public Vector3 right { get { return rotation * Vector3.right; } }
@@ -297,7 +281,6 @@ namespace UnityEngine
 
         public Transform root { get { return mParent == null ? this : mParent.root; } }
         public int childCount { get { return mChildren.Count; } }
-        public Transform GetChild(int i) { return mChildren[i]; }
         public IEnumerator GetEnumerator() { return mChildren.ToList().GetEnumerator(); }
 
         public Transform Find(string path)
@@ -341,6 +324,5 @@ namespace UnityEngine
     {
         internal int mDoneFrame;
         public bool isDone { get { return Time.frameCount >= mDoneFrame; } }
-        public float progress { get { return isDone ? 1 : 0; } }
     }
 }

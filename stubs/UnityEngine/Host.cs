@@ -13,9 +13,7 @@ namespace UnityEngine
         public class Drawn
         {
             public string kind, texture, text;
-            public Rect rect;
             public Vector2 center;
-            public override string ToString() { return kind + " " + (texture ?? "") + (text != null ? " \"" + text + "\"" : ""); }
         }
 
         static readonly Dictionary<string, Object> sBundleAssets = new Dictionary<string, Object>();
@@ -72,7 +70,7 @@ namespace UnityEngine
         }
     }
 
-    public enum KeyCode { None, Space, Return, Escape, P, X }
+    public enum KeyCode { None, Escape, P }
 
     public static class Input
     {
@@ -82,7 +80,6 @@ namespace UnityEngine
         public static Vector3 mousePosition;
 
         public static float GetAxisRaw(string name) { return sAxes.TryGetValue(name, out var v) ? v : 0; }
-        public static float GetAxis(string name) { return GetAxisRaw(name); }
         public static bool GetButton(string name) { return sButtons.Contains(name); }
         public static bool GetButtonDown(string name) { return sButtonsDown.Contains(name); }
         public static bool GetKeyDown(KeyCode key) { return sKeysDown.Contains(key); }
@@ -151,7 +148,7 @@ namespace UnityEngine
         static Host.Drawn Record(string kind, Rect r, Texture image, string text)
         {
             Vector3 c = matrix.MultiplyPoint3x4(new Vector3(r.center.x, r.center.y, 0));
-            var d = new Host.Drawn { kind = kind, rect = r, texture = image ? image.name : null, text = text, center = new Vector2(c.x, c.y) };
+            var d = new Host.Drawn { kind = kind, texture = image ? image.name : null, text = text, center = new Vector2(c.x, c.y) };
             sPass.Add(d);
             return d;
         }
@@ -199,16 +196,13 @@ namespace UnityEngine
         readonly string mPath;
         AssetBundle mBundle;
 
-        public string url { get; }
         public byte[] bytes { get; }
         public string error { get; }
         public bool isDone { get { return Time.frameCount >= mDoneFrame; } }
         public string data { get { return bytes == null ? "" : System.Text.Encoding.UTF8.GetString(bytes); } }
-        public string text { get { return data; } }
 
         public WWW(string url)
         {
-            this.url = url;
             mDoneFrame = Time.frameCount + 1;
             mPath = url.StartsWith("file://") ? url.Substring(7) : url;
             if (url.Contains("://") && !url.StartsWith("file://")) { error = "Unsupported URL: " + url; return; }

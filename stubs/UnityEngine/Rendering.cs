@@ -14,7 +14,7 @@ namespace UnityEngine
     public class AnimationState
     {
         public string name;
-        public float speed = 1, time, length, weight;
+        public float speed = 1, time, length;
         public bool enabled;
 
         public float normalizedTime { get { return length > 0 ? time / length : 0; } set { time = value * length; } }
@@ -26,18 +26,15 @@ namespace UnityEngine
 
         public AnimationState this[string name] { get { return mStates.Find(s => s.name == name); } }
 
-        public bool isPlaying { get { return mStates.Exists(s => s.enabled); } }
-
         public void AddClip(AnimationClip clip, string name) { mStates.Add(new AnimationState { name = name, length = clip.length }); }
 
-        public void Play() { if (mStates.Count > 0) Play(mStates[0].name); }
         public void Play(string name) { CrossFade(name, 0); }
 
-        // Starts the state at full weight and stops the others (at once: nothing is drawn in between).
+        // Starts the state and stops the others (at once: nothing is drawn in between).
         public void CrossFade(string name, float fadeLength)
         {
             if (Find(name) == null) return;
-            foreach (var s in mStates) { s.enabled = s.name == name; s.weight = s.enabled ? 1 : 0; }
+            foreach (var s in mStates) s.enabled = s.name == name;
         }
 
         public void Blend(string name, float targetWeight, float fadeLength)
@@ -45,10 +42,7 @@ namespace UnityEngine
             AnimationState s = Find(name);
             if (s == null) return;
             s.enabled = true;
-            s.weight = targetWeight;
         }
-
-        public void Stop() { foreach (var s in mStates) { s.enabled = false; s.time = 0; } }
 
         AnimationState Find(string name)
         {
@@ -70,10 +64,9 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public float fieldOfView = 60, nearClipPlane = 0.3f, farClipPlane = 1000;
+        public float fieldOfView = 60, farClipPlane = 1000;
         public int cullingMask = -1;
 
-        public float aspect { get { return (float)Screen.width / Screen.height; } }
 
         public static Camera main
         {
@@ -98,7 +91,6 @@ namespace UnityEngine
     public class Material : Object
     {
         public Shader shader;
-        public Texture mainTexture;
         Dictionary<string, Color> mColors = new Dictionary<string, Color>();
         Dictionary<string, Vector2> mOffsets = new Dictionary<string, Vector2>();
 
@@ -106,14 +98,11 @@ namespace UnityEngine
         {
             name = source.name;
             shader = source.shader;
-            mainTexture = source.mainTexture;
             mColors = new Dictionary<string, Color>(source.mColors);
             mOffsets = new Dictionary<string, Vector2>(source.mOffsets);
         }
 
         public Material(string shaderSource) { shader = new Shader(); }
-
-        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 
         public void SetColor(string propertyName, Color color) { mColors[propertyName] = color; }
         public Color GetColor(string propertyName) { Color c; mColors.TryGetValue(propertyName, out c); return c; }
@@ -175,7 +164,6 @@ namespace UnityEngine
 
         public bool enabled { get { return mEnabled; } set { mEnabled = value; } }
         public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
-        public Material[] materials { get { return new[] { sharedMaterial }; } set { sharedMaterial = value.Length > 0 ? value[0] : null; } }
     }
 
     public class MeshRenderer : Renderer { }

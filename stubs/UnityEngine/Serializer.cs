@@ -88,7 +88,7 @@ namespace UnityEngine
         {
             int saved = Engine.sAssetDepth;
             Engine.sAssetDepth = 0;
-            var copy = new GameObject(source.name) { tag = source.tag, layer = source.layer };
+            var copy = new GameObject(source.name) { tag = source.tag };
             Engine.sAssetDepth = saved;
             copy.mActiveSelf = source.mActiveSelf;
             map[source] = copy;
