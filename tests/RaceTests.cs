@@ -41,6 +41,8 @@ public class RaceTests
         Assert.Contains("[site] endLevel level=1 score=" + score, World.Out.ToString());
         Assert.Contains("[site] endGame level=1 score=" + score, World.Out.ToString());
         Assert.Equal(1, Time.timeScale);
+        Assert.False(ResourceMgr.Inst.Find<LevelResource>("Straight_A").IsLoaded);
+        Assert.False(ResourceMgr.Inst.Find<LevelResource>("UrbanEasy").IsLoaded);
     }
 
     [Fact]
