@@ -59,8 +59,7 @@ namespace UnityEngine
         public static Object Instantiate(Object original) { return Serializer.Instantiate(original); }
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
-            Object copy = Serializer.Instantiate(original, position, rotation);
-            return copy;
+            return Serializer.Instantiate(original, position, rotation);
         }
     }
 
