@@ -19,7 +19,6 @@ public static class Example
     static int sSlot;
     static readonly Dictionary<string, Component> P = new Dictionary<string, Component>();
 
-    const string Bike = "tl_r_v_m_lightBikeStandard:";
     static readonly string[] PosePaths = {
         CycleFX.FrontWheelName, CycleFX.BackWheelName, CycleFX.ChasisName,
         CycleFX.CycleMeshName, CycleFX.RiderMeshName, CycleFX.HelmetMeshName };
@@ -514,8 +513,9 @@ public static class Example
         var spot = Obj("CollectableSpot", t, mid, 0, 30);
         var collectable = Obj("Collectable", spot.transform);
         Box(collectable, new Vector3(3, 3, 3), true, "PlayerTrigger");
-        collectable.AddComponent<Collectable>().pointsSimulation = 1000;
-        collectable.GetComponent<Collectable>().pointsSurvival = 500;
+        var points = collectable.AddComponent<Collectable>();
+        points.pointsSimulation = 1000;
+        points.pointsSurvival = 500;
         var control = spot.AddComponent<CollectableControl>();
         control.collectable = collectable;
         control.respawnTime = 5;
@@ -535,9 +535,10 @@ public static class Example
         spawn.maxRibbonLength = 40; spawn.kmPerLengthIncrease = 1; spawn.kmPerCountIncrease = 1;
         var traffic = Obj("SpawnCivilianTraffic", t, mid + 5, 0, length - 10);
         Box(traffic, new Vector3(10, 10, 10), true);
-        traffic.AddComponent<SpawnCivilianTraffic>().vehicleToSpawn = Get<CivilianTraffic>("car");
-        traffic.GetComponent<SpawnCivilianTraffic>().vehicleSpeed = 20;
-        traffic.GetComponent<SpawnCivilianTraffic>().oppositeTraffic = true;
+        var cars = traffic.AddComponent<SpawnCivilianTraffic>();
+        cars.vehicleToSpawn = Get<CivilianTraffic>("car");
+        cars.vehicleSpeed = 20;
+        cars.oppositeTraffic = true;
         var lights = Obj("StreetLights", t, mid);
         Obj("Toggle", t).AddComponent<ToggleOnPlayerEnterOrExit>().objectsToToggle = new[] { lights };
     }
