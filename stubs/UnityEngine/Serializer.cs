@@ -33,12 +33,7 @@ namespace UnityEngine
             return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
         }
 
-        internal static object Create(Type t)
-        {
-            object o = Activator.CreateInstance(t, true);
-            FillDefaults(o, 0);
-            return o;
-        }
+        internal static object Create(Type t) { return Create(t, 0); }
 
         static void FillDefaults(object o, int depth)
         {
