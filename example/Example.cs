@@ -241,6 +241,8 @@ public static class Example
 
         P["player"] = Cycle("LightCyclePlayer", true, glow, ribbonMat);
         P["guard"] = Cycle("BlackGuard", false, glow, ribbonMat);
+        Get<BlackGuard>("guard").minAccel = 0.9f;
+        Get<BlackGuard>("guard").maxAccel = 0.95f;
 
         var car = Obj("CivilianCar");
         car.AddComponent<Rigidbody>();
@@ -438,6 +440,7 @@ public static class Example
         menuFX.bikeResPrefab = Get<Transform>("bikeRes").gameObject;
         menuFX.cameraIntroAnimation = Clips(Obj("CameraIntro", null, 0, 2, -8), "MainMenuCameraTrack");
         menuFX.ground = Obj("Ground").transform;
+        Box(menuFX.ground.gameObject, new Vector3(200, 1, 200), false).center = new Vector3(0, -0.5f, 0);
         menuFX.sideviewLocation = Obj("SideviewLocation", null, 6, 1.5f, 0).transform;
         var ribbon = menu.AddComponent<Ribbon>();
         ribbon.ribbonMaterial = new Material("");
@@ -506,6 +509,7 @@ public static class Example
         mod.panOverStartLocation = Obj("PanOverStart", t, mid, 15, 0).transform;
         mod.panOverEndLocation = Obj("PanOverEnd", t, mid, 15, length).transform;
         mod.playerStartLocation = Obj("PlayerStart", t, mid, 0, 5).transform;
+        Box(Obj("Ground", t, width / 2, -0.5f, length / 2), new Vector3(width, 1, length), false);
         var field = root.GetComponent<FlowField>();
         field.width = width;
         field.nodes = new[] { Obj("Node0", t, mid).transform, Obj("Node1", t, mid, 0, length / 2).transform, Obj("Node2", t, mid, 0, length).transform };
@@ -531,6 +535,7 @@ public static class Example
         Box(guards, new Vector3(20, 10, 20), true);
         var spawn = guards.AddComponent<SpawnBlackGuard>();
         spawn.prefab = Get<BlackGuard>("guard");
+        spawn.optionalAlternateSpawnPosition = Obj("GuardSpawn", t, mid, 0, 70).transform;
         spawn.spawnSound = Sound(guards);
         spawn.maxRibbonLength = 40; spawn.kmPerLengthIncrease = 1; spawn.kmPerCountIncrease = 1;
         var traffic = Obj("SpawnCivilianTraffic", t, mid + 5, 0, length - 10);

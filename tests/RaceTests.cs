@@ -25,10 +25,10 @@ public class RaceTests
         World.Until(() => TrackWorld.Inst.state == TrackWorld.State.EndingFlourish, 2400);
         Assert.True(TrackWorld.Inst.HasWon);
         Assert.True(TrackWorld.Inst.winBonus > 40000);
-        World.Until(() => Object.FindObjectOfType(typeof(GuiPopupFX)));
+        World.Until(() => World.Shows(System.Convert.ToString(TrackWorld.Inst.winBonus)));
         float t = TrackWorld.Inst.playerTime;
         string time = ((int)t).ToString("00") + "." + ((int)((t - (int)t) * 100)).ToString("00");
-        Assert.True(World.Shows("Track complete") && World.Shows("00:" + time) && World.Shows("E") && World.Shows("0"), World.Dump() + " " + time);
+        Assert.True(World.Shows("Track complete") && World.Shows("00:" + time) && World.Shows("E") && World.Shows(TrackWorld.Inst.blackGuardsDerezzed.ToString()), World.Dump() + " " + time);
         Assert.Contains(Host.Screen, d => d.text == "2/" + TrackWorld.Inst.collectiblesSpawned);
         Assert.True(World.Shows(HudUI.MakeIntoScore(TrackWorld.Inst.Score)));
         Assert.True(Game.Inst.FindTrack("UrbanHard").isUnlocked);

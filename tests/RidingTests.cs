@@ -9,7 +9,7 @@ public class RidingTests
     [Fact]
     public void CycleRidesSteersJumpsBrakesAndTrailsItsRibbon()
     {
-        World.Race("UrbanEasy");
+        World.Race("UrbanSurvivalEasy");
         var player = World.Player.transform;
         Host.SetAxis("Vertical", 1);
         World.Frames(60);
@@ -34,6 +34,9 @@ public class RidingTests
         Host.SetAxis("Horizontal", 1);
         World.Frames(30);
         Assert.True(player.rotation.eulerAngles.y > 2 && player.rotation.eulerAngles.y < 90);
+        Assert.True(Vector3.Angle(player.rigidbody.velocity, player.forward) < 1);
+        Host.SetAxis("Horizontal", -1);
+        World.Frames(30);
         Host.SetAxis("Horizontal", 0);
 
         World.Until(() => !Actuator.output.isBoosting, 300);

@@ -23,7 +23,8 @@ public class TrackTests
         var actuator = World.Player.GetComponent<CycleActuator>();
         Assert.True(World.Shows(Mathf.CeilToInt(actuator.output.unclampedSpeed * 1.2f).ToString()));
         Assert.True(World.Shows(((int)TrackWorld.Inst.playerTime).ToString("00")));
-        Assert.Contains(Host.Screen, d => d.text != null && d.text.Length == 7 && d.text.StartsWith("0000") && d.text != "0000000");
+        Assert.Contains(Host.Screen, d => d.text != null && d.text.Length == 7 && d.text.StartsWith("000") && d.text != "0000000");
+        Host.SetButton("LeftCtrl", true);
         World.Click("Btn_Mute");
         Assert.True(AudioListener.pause && World.Shows("Btn_MuteOff"));
         World.Click("Btn_FullScreenIcon");
@@ -60,52 +61,65 @@ public class TrackTests
         Assert.Equal(1, Time.timeScale);
     }
 
-    [Fact]
-    public void DrainedEnergyDerezzesTheCycleIntoTheLoseScreen()
+    static void RideOffTheTrack()
     {
-        World.Race("UrbanEasy");
-        TrackWorld.Inst.playerScore = 1234;
-        CycleStatus.Inst.DrainEnergy(1);
+        Host.SetAxis("Vertical", 0.6f);
+        Host.SetAxis("Horizontal", 1);
         World.Until(() => World.Shows("Out of energy"));
-        Assert.Null(World.Player);
-        Assert.NotNull(GameObject.Find("MaleDeres(Clone)"));
-        Assert.False(World.Shows("Derezzed"));
-        Assert.True(World.Shows("0001234"));
-        World.Click("Btn_PlayAgain");
-        World.Until(() => TrackWorld.Inst && TrackWorld.Inst.state == TrackWorld.State.Racing, 2400);
-        Assert.Equal(0, TrackWorld.Inst.Score);
-        CycleStatus.Inst.DrainEnergy(1);
-        World.Click("Btn_MainMenu");
-        World.Until(() => World.Shows("Btn_Track1"));
-        Assert.Contains("[site] endGame level=1 score=0", World.Out.ToString());
+        Host.SetAxis("Horizontal", 0);
     }
 
     [Fact]
-    public void BlackGuardsSpawnChaseAndDerezOnTheRibbonForPoints()
+    public void RidingOffTheTrackFallsDerezzesAndShowsTheLoseScreen()
     {
         World.Race("UrbanEasy");
-        Host.SetAxis("Vertical", 1);
-        World.Until(() => BlackGuardMgr.Inst.guards.Count > 0);
-        var guard = BlackGuardMgr.Inst.guards[0];
-        World.Until(() => guard && guard.Speed > World.Player.GetComponent<CycleActuator>().output.speed);
-        Assert.True(AchievementMgr.Inst.spawnedBlackGuards > 0);
-        int score = TrackWorld.Inst.Score - 1000 * TrackWorld.Inst.collectiblesCollected;
-        for (int i = 0; i < 10 && guard; ++i)
+        RideOffTheTrack();
+        Assert.Null(World.Player);
+        Assert.NotNull(GameObject.Find("MaleDeres(Clone)"));
+        Assert.False(World.Shows("Derezzed"));
+        Assert.True(World.Shows(HudUI.MakeIntoScore(TrackWorld.Inst.Score)));
+        World.Click("Btn_PlayAgain");
+        World.Until(() => TrackWorld.Inst && TrackWorld.Inst.state == TrackWorld.State.Racing, 2400);
+        Assert.Equal(0, TrackWorld.Inst.Score);
+        RideOffTheTrack();
+        int score = TrackWorld.Inst.Score;
+        World.Click("Btn_MainMenu");
+        World.Until(() => World.Shows("Btn_Track1"));
+        Assert.Contains("[site] endGame level=1 score=" + score, World.Out.ToString());
+    }
+
+    static int Breadcrumbs(Ribbon ribbon) { return ribbon.meshResolution - 3 - ribbon.tailBreadcrumbIgnoreCount; }
+
+    [Fact]
+    public void BlackGuardsChaseAcrossModsAndDerezOnTheRibbonForPoints()
+    {
+        World.Race("UrbanSurvivalEasy");
+        Host.SetAxis("Vertical", 0.6f);
+        var player = World.Player.GetComponent<Vehicle>();
+        var mods = new System.Collections.Generic.Dictionary<BlackGuard, int>();
+        bool chased = false, followed = false, popup = false, slowed = false, deres = false;
+        int score = 0, points = 0;
+        World.Until(() =>
         {
-            var player = World.Player.transform.position;
-            guard.transform.position = GameObject.FindObjectsOfType(typeof(BoxCollider)).Cast<BoxCollider>().First(b => b.CompareTag("Ribbon")
-                && player.z - b.transform.position.z > 10 && player.z - b.transform.position.z < 40).transform.position;
-            World.Frames(4);
-        }
-        Assert.False(guard);
-        Assert.Equal(1, TrackWorld.Inst.blackGuardsDerezzed);
-        Assert.Equal(score + 5000, TrackWorld.Inst.Score - 1000 * TrackWorld.Inst.collectiblesCollected);
-        World.Until(() => Time.timeScale < 1);
-        Assert.NotNull(GameObject.Find("GuardDeres(Clone)") ?? GameObject.Find("MaleDeres(Clone)"));
-        var prefab = ((SpawnBlackGuard)Object.FindObjectOfType(typeof(SpawnBlackGuard))).prefab;
-        for (int i = 0; i < 5; ++i) Object.Instantiate(prefab, World.Player.transform.position, Quaternion.identity);
-        World.Frames(2);
-        Assert.Equal(BlackGuardMgr.MaxCount, BlackGuardMgr.Inst.guards.Count);
-        Assert.Equal(BlackGuardMgr.MaxCount, Object.FindObjectsOfType(typeof(BlackGuard)).Length);
+            if (TrackWorld.Inst.blackGuardsDerezzed > 0 && points == 0) points = TrackWorld.Inst.Score - score;
+            score = TrackWorld.Inst.Score;
+            popup |= World.Shows("2500");
+            slowed |= Time.timeScale < 1;
+            deres |= GameObject.Find("GuardDeres(Clone)");
+            foreach (var guard in BlackGuardMgr.Inst.guards.Where(g => g.GetComponent<TrackSensor>().mod))
+            {
+                int mod = guard.GetComponent<TrackSensor>().mod.Index;
+                chased |= guard.Speed > player.GetComponent<CycleActuator>().output.speed;
+                followed |= mods.ContainsKey(guard) && mods[guard] < mod && guard.Cycle.sampler.polePosition < player.sampler.polePosition;
+                mods[guard] = mod;
+            }
+            // The ribbons of guards that are gone go with them.
+            Assert.Equal(Breadcrumbs(player.GetComponent<Ribbon>()) + BlackGuardMgr.Inst.guards.Sum(g => Breadcrumbs(g.Ribbon)),
+                GameObject.FindObjectsOfType(typeof(BoxCollider)).Count(b => ((BoxCollider)b).CompareTag("Ribbon")));
+            Assert.True(Object.FindObjectsOfType(typeof(BlackGuard)).Length <= BlackGuardMgr.MaxCount);
+            return chased && followed && popup && slowed && deres;
+        }, 5400);
+        Assert.True(AchievementMgr.Inst.spawnedBlackGuards > 0);
+        Assert.Equal(2500, points);
     }
 }

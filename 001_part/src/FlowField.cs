@@ -11,6 +11,9 @@ public class FlowField : MonoBehaviour
     public int numSamples = 32;
     public float width = 20f;
 
+    // How far in meters before the first node or past the last one a point still samples the field.
+    const float EndMargin = 5f;
+
     private Vector3[] mPositions;
     private Vector3[] mDirections;
 
@@ -69,11 +72,12 @@ public class FlowField : MonoBehaviour
             }
         }
 
-        // off the ends
+        // off the ends: a point just short of or past an end samples that end
         Vector3 start = mPositions[best];
         Vector3 seg = mPositions[best + 1] - start;
         float rawT = Vector3.Dot(p - start, seg) / seg.sqrMagnitude;
-        if ((best == 0 && rawT < 0f) || (best == last - 1 && rawT > 1f)) return false;
+        float endMargin = EndMargin / seg.magnitude;
+        if ((best == 0 && rawT < -endMargin) || (best == last - 1 && rawT > 1f + endMargin)) return false;
 
         // off the sides
         Vector3 dir = root.TransformDirection(Vector3.Lerp(mDirections[best], mDirections[best + 1], bestT)).normalized;

@@ -232,8 +232,12 @@ namespace UnityEngine
                 if (cam.enabled) Send(cam.gameObject, "OnPostRender", null, SendMessageOptions.DontRequireReceiver);
             Input.EndFrame();
 
-            foreach (var o in sDestroyQueue.ToList()) DestroyNow(o);
-            sDestroyQueue.Clear();
+            while (sDestroyQueue.Count > 0)
+            {
+                var destroys = sDestroyQueue.ToList();
+                sDestroyQueue.Clear();
+                foreach (var o in destroys) DestroyNow(o);
+            }
             var loads = sLoadQueue.ToList();
             sLoadQueue.Clear();
             foreach (var load in loads) LoadNow(load.scene, load.additive);

@@ -1,6 +1,7 @@
-// Stand-in for Unity's physics: rigidbodies over a flat floor at y = 0, wheel colliders that touch
-// that floor, and box colliders tested for overlap as world boxes (trigger and collision messages,
-// no collision response).
+// Stand-in for Unity's physics: rigidbodies that rest on the tops of static box colliders (the
+// scene's ground) and fall where there is none, wheel colliders that touch that ground and hold
+// against sliding sideways, and box colliders tested for overlap as world boxes (trigger and
+// collision messages, no collision response).
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 
@@ -41,11 +42,19 @@ namespace UnityEngine
         {
             if (!isKinematic)
             {
-                Vector3 v = velocity + mAccel * dt + mDeltaV;
+                Vector3 v = velocity;
+                foreach (WheelCollider wheel in GetComponentsInChildren<WheelCollider>())
+                    if (wheel.isGrounded)
+                    {
+                        Vector3 side = wheel.transform.right;
+                        v -= Mathf.Clamp01(wheel.sidewaysFriction.stiffness) * Vector3.Dot(v, side) * side;
+                    }
+                v += mAccel * dt + mDeltaV;
                 if (useGravity) v += Physics.gravity * dt;
                 v *= Mathf.Clamp01(1 - drag * dt);
                 Vector3 p = transform.position + v * dt;
-                if (p.y < 0) { p.y = 0; if (v.y < 0) v.y = 0; }
+                float top;
+                if (Physics.Ground(new Vector3(p.x, transform.position.y, p.z), out top) && p.y < top) { p.y = top; if (v.y < 0) v.y = 0; }
                 velocity = v;
                 transform.position = p;
             }
@@ -112,7 +121,14 @@ namespace UnityEngine
         public JointSpring suspensionSpring;
         public WheelFrictionCurve forwardFriction, sidewaysFriction;
 
-        public bool isGrounded { get { return transform.position.y - radius <= suspensionDistance + 0.001f; } }
+        public bool isGrounded
+        {
+            get
+            {
+                float top;
+                return Physics.Ground(transform.position, out top) && transform.position.y - radius <= top + suspensionDistance + 0.001f;
+            }
+        }
 
         public bool GetGroundHit(out WheelHit hit)
         {
@@ -149,6 +165,29 @@ namespace UnityEngine
 
         static HashSet<Pair> sIgnored = new HashSet<Pair>();
         static HashSet<Pair> sOverlaps = new HashSet<Pair>();
+        static List<(Vector3 min, Vector3 max)> sGround;
+
+        // The highest top of the static, non-trigger box colliders under a point that is not more
+        // than a step above it: the scene's ground there. The boxes are gathered once a fixed step.
+        internal static bool Ground(Vector3 point, out float top)
+        {
+            if (sGround == null)
+            {
+                sGround = new List<(Vector3, Vector3)>();
+                foreach (BoxCollider box in Object.FindObjectsOfType(typeof(BoxCollider)))
+                    if (box.enabled && !box.isTrigger && box.attachedRigidbody == null)
+                    {
+                        Vector3 min, max;
+                        box.WorldBox(out min, out max);
+                        sGround.Add((min, max));
+                    }
+            }
+            top = float.MinValue;
+            foreach (var (min, max) in sGround)
+                if (point.x >= min.x && point.x <= max.x && point.z >= min.z && point.z <= max.z && max.y <= point.y + 0.5f)
+                    top = Mathf.Max(top, max.y);
+            return top > float.MinValue;
+        }
 
         public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true)
         {
@@ -158,6 +197,7 @@ namespace UnityEngine
 
         internal static void Step()
         {
+            sGround = null;
             foreach (Rigidbody body in Object.FindObjectsOfType(typeof(Rigidbody)))
                 body.Integrate(Time.fixedDeltaTime);
 
@@ -194,6 +234,7 @@ namespace UnityEngine
                     SendPair(p, "OnTriggerExit", p.b, p.a);
             sOverlaps = overlaps;
             sIgnored.RemoveWhere(p => p.a == null || p.b == null);
+            sGround = null;
         }
 
         static void SendPair(Pair p, string message, object toA, object toB)
