@@ -22,7 +22,7 @@ static class Program
             switch (w[0])
             {
                 case "wait": Example.Step(int.Parse(w[1])); break;
-                case "click": if (!Host.Click(w[1])) Console.WriteLine("no " + w[1] + " on screen"); Example.Step(2); break;
+                case "click": string id = line.Trim().Substring(6); if (!Host.Click(id)) Console.WriteLine("no " + id + " on screen"); Example.Step(2); break;
                 case "type": Host.Type(line.Trim().Substring(5)); Example.Step(2); break;
                 case "axis": Host.SetAxis(w[1], float.Parse(w[2], CultureInfo.InvariantCulture)); break;
                 case "button": Host.SetButton(w[1], w[2] == "on"); break;
