@@ -383,7 +383,7 @@ public static class Example
         var gameObj = Obj("Game");
         var game = gameObj.AddComponent<Game>();
         gameObj.GetComponent<ResourceMgr>().publishData = PublishData;
-        game.ComputeGameData(PublishData);
+        if (!Application.isEditor) game.ComputeGameData(PublishData);
         game.cachedModData = Mods.Select(m => m.Clone()).ToArray();
         gameObj.AddComponent<UnlockMgr>().trackUnlockedGuiPrefab = Get<AnimationFX>("notify");
         gameObj.AddComponent<LocalizationMgr>();
