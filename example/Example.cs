@@ -392,7 +392,6 @@ public static class Example
         custom.blackGuardColor = Color.red;
         custom.secretColor = Color.white;
         custom.playerMaterials = new[] { Get<Animation>("MalePose").transform.Find(CycleFX.CycleMeshName).GetComponent<SkinnedMeshRenderer>().sharedMaterial };
-        gameObj.AddComponent<AchievementMgr>();
         gameObj.AddComponent<CyteraMgr>();
         Obj("MinigameAPIWrapper").AddComponent<MinigameAPIWrapper>();
         Obj("LogUI").AddComponent<LogUI>();
@@ -464,6 +463,7 @@ public static class Example
         tw.panOverSeconds = 1;
         world.AddComponent<CollectableSFX>().collectableSound = Sound(world);
         world.AddComponent<CivilianTrafficMgr>();
+        Obj("AchievementMgr").AddComponent<AchievementMgr>();
 
         // Scenery with each scene effect.
         var scenery = Obj("Scenery", null, 0, 0, -50).transform;

@@ -57,9 +57,14 @@ public class ItemTests
     }
 
     [Fact]
-    public void WinningFlawlesslyWithEverythingCollectedUnlocksAchievements()
+    public void WinningFlawlesslyWithEverythingCollectedUnlocksAchievementsAfterADamagedRace()
     {
         World.Race("UrbanEasy");
+        CycleStatus.Inst.DrainEnergy(0.1f);
+        World.Click("Btn_Pause");
+        World.Click("Btn_Restart");
+        World.Until(() => Application.loadedLevelName == "LightCycleTrampoline");
+        World.Until(() => TrackWorld.Inst && TrackWorld.Inst.state == TrackWorld.State.Racing, 2400);
         TrackWorld.Inst.collectiblesCollected = TrackWorld.Inst.collectiblesSpawned;
         Host.SetAxis("Vertical", 1);
         World.Until(() => World.Shows("No damage taken"), 2400);
