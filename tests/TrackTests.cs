@@ -19,11 +19,12 @@ public class TrackTests
         World.Race("UrbanEasy");
         Host.SetAxis("Vertical", 0.4f);
         World.Until(() => TrackWorld.Inst.Score > 0);
+        Host.SetAxis("Vertical", 0);
         World.Frames(60);
         var actuator = World.Player.GetComponent<CycleActuator>();
         Assert.True(World.Shows(Mathf.CeilToInt(actuator.output.unclampedSpeed * 1.2f).ToString()));
         Assert.True(World.Shows(((int)TrackWorld.Inst.playerTime).ToString("00")));
-        Assert.Contains(Host.Screen, d => d.text != null && d.text.Length == 7 && d.text.StartsWith("0000") && d.text != "0000000");
+        World.Until(() => World.Shows(HudUI.MakeIntoScore(TrackWorld.Inst.Score)));
         World.Click("Btn_Mute");
         Assert.True(AudioListener.pause && World.Shows("Btn_MuteOff"));
         World.Click("Btn_FullScreenIcon");

@@ -16,9 +16,11 @@ public class Ease
         return AdjustRate(rate, Time.fixedDeltaTime);
     }
 
+    // A step too small to move cur would leave it a few float steps short: it takes the target.
     public static float Towards(float cur, float target, float rate, float dt)
     {
-        return cur + AdjustRate(rate, dt) * (target - cur);
+        float step = AdjustRate(rate, dt) * (target - cur);
+        return step != 0f && cur + step == cur ? target : cur + step;
     }
 
     public static float Towards(float cur, float target, float rate)
