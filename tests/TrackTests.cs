@@ -52,6 +52,11 @@ public class TrackTests
         World.Until(() => TrackWorld.Inst && TrackWorld.Inst.state == TrackWorld.State.Racing, 2400);
         World.Click("Btn_Pause");
         World.Click("Btn_MainMenu");
+        World.Until(() => World.Shows("Btn_Yes"));
+        Host.PressKey(KeyCode.P);
+        World.Until(() => !World.Shows("Btn_Resume") && !World.Shows("Btn_Yes"));
+        World.Click("Btn_Pause");
+        World.Click("Btn_MainMenu");
         World.Click("Btn_No");
         World.Until(() => !World.Shows("Btn_No"));
         Assert.True(World.Shows("Btn_Resume"));

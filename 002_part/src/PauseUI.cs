@@ -51,7 +51,7 @@ public class PauseUI : MonoBehaviour {
 			case "Btn_Options":
 				break;
 			case "Btn_MainMenu":
-				Instantiate(confirmGuiPrefab);
+				((ConfirmUI)Instantiate(confirmGuiPrefab)).transform.parent = transform;
 				break;
 			default:
 				break;
