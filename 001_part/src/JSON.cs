@@ -12,17 +12,9 @@ public class JSON
         return JsonSerializer.Serialize(json);
     }
 
-    // Null when the text is not JSON.
     public static object JsonDecode(string json)
     {
-        try
-        {
-            using (var doc = JsonDocument.Parse(json)) return ToObject(doc.RootElement);
-        }
-        catch (JsonException)
-        {
-            return null;
-        }
+        using (var doc = JsonDocument.Parse(json)) return ToObject(doc.RootElement);
     }
 
     static object ToObject(JsonElement e)

@@ -2,17 +2,14 @@ using UnityEngine;
 
 public class LevelResource : Resource
 {
-    string mScene;
-
-    public LevelResource(string id, string path, string scene) : base(id, path)
+    public LevelResource(string id, string path) : base(id, path)
     {
-        mScene = scene;
     }
 
     public void GotoLevel(bool async)
     {
-        if (async) Application.LoadLevelAsync(mScene);
-        else Application.LoadLevel(mScene);
+        if (async) Application.LoadLevelAsync(id);
+        else Application.LoadLevel(id);
     }
 
     public AsyncOperation AddToLevel()
@@ -23,8 +20,8 @@ public class LevelResource : Resource
     // Null when not async: the scene is added at once.
     public AsyncOperation AddToLevel(bool async)
     {
-        if (async) return Application.LoadLevelAdditiveAsync(mScene);
-        Application.LoadLevelAdditive(mScene);
+        if (async) return Application.LoadLevelAdditiveAsync(id);
+        Application.LoadLevelAdditive(id);
         return null;
     }
 }

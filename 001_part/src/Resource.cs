@@ -1,4 +1,3 @@
-using System.Collections;
 using UnityEngine;
 
 // A file under the publish folder, downloaded while retained.
@@ -28,7 +27,6 @@ public class Resource
         if (mRefCount++ == 0)
         {
             mWWW = new WWW(PathUtil.ToURL(path));
-            ResourceMgr.Inst.StartCoroutine(ReportError(mWWW));
         }
     }
 
@@ -40,13 +38,5 @@ public class Resource
     protected virtual void Unload()
     {
         mWWW = null;
-    }
-
-    IEnumerator ReportError(WWW www)
-    {
-        yield return www;
-        if (www.error != null) {
-            Debug.LogError("Resource " + id + " failed to load: " + www.error);
-        }
     }
 }

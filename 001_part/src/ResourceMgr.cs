@@ -13,12 +13,7 @@ public class ResourceMgr : MonoBehaviour
     // Retains the resource, which starts its download if it is not loaded yet.
     public Resource Load(string id)
     {
-        Resource resource;
-        if (!mResources.TryGetValue(id, out resource))
-        {
-            Debug.LogError("Unknown resource: " + id);
-            return null;
-        }
+        Resource resource = mResources[id];
         resource.Retain();
         return resource;
     }
@@ -41,7 +36,7 @@ public class ResourceMgr : MonoBehaviour
             foreach (var level in player.levels)
             {
                 string scene = level.scene.name;
-                mResources[scene] = new LevelResource(scene, player.path, scene);
+                mResources[scene] = new LevelResource(scene, player.path);
             }
         }
 

@@ -151,7 +151,6 @@ public class Ribbon : MonoBehaviour
 
     void FixedUpdate()
     {
-        if (mBreadcrumbs == null) return;
         Vector3 d = mChasis.position - mCurrWaypoint;
         if (d.sqrMagnitude > metersBetweenBreadcrumbs * metersBetweenBreadcrumbs)
         {
