@@ -17,7 +17,6 @@ namespace UnityEngine
         }
 
         static readonly Dictionary<string, Object> sBundleAssets = new Dictionary<string, Object>();
-        public static float FrameSeconds = 1f / 60f;
         public static Action<string, LogType> Log;
         public static Action<string, object[]> Page;
         public static IReadOnlyList<Drawn> Screen { get { return GUI.sLastPass; } }
@@ -29,7 +28,7 @@ namespace UnityEngine
             sBundleAssets.Clear();
             Time.Reset(); Application.Reset(); Input.Reset(); GUI.Reset(); UnityEngine.Screen.Reset();
             AudioListener.volume = 1; AudioListener.pause = false;
-            Log = null; Page = null; FrameSeconds = 1f / 60f;
+            Log = null; Page = null;
         }
 
         public static void RegisterScene(string name, Action build) { Engine.sScenes[name] = build; }
@@ -47,7 +46,7 @@ namespace UnityEngine
 
         public static void Step(int frames = 1)
         {
-            for (int i = 0; i < frames; ++i) Engine.Frame(FrameSeconds);
+            for (int i = 0; i < frames; ++i) Engine.Frame(1f / 60f);
         }
 
         public static void SetAxis(string name, float value) { Input.sAxes[name] = value; }

@@ -105,7 +105,6 @@ namespace UnityEngine
         public Material(string shaderSource) { shader = new Shader(); }
 
         public void SetColor(string propertyName, Color color) { mColors[propertyName] = color; }
-        public Color GetColor(string propertyName) { Color c; mColors.TryGetValue(propertyName, out c); return c; }
         public void SetTextureOffset(string propertyName, Vector2 offset) { mOffsets[propertyName] = offset; }
         public Vector2 GetTextureOffset(string propertyName) { Vector2 o; mOffsets.TryGetValue(propertyName, out o); return o; }
         public bool SetPass(int pass) { return true; }
