@@ -6,7 +6,7 @@ using UnityEngine;
 
 public struct Bezier
 {
-    const int cLengthSteps = 16;
+    const int LengthSteps = 16;
 
     Vector3 mP0, mP1, mP2, mP3;
 
@@ -36,9 +36,9 @@ public struct Bezier
     // Arc length from 0 to t by Simpson's rule on the speed.
     public float LengthTo(float t)
     {
-        float h = t / cLengthSteps;
+        float h = t / LengthSteps;
         float sum = DerivAt(0f).magnitude + DerivAt(t).magnitude;
-        for (int i = 1; i < cLengthSteps; ++i)
+        for (int i = 1; i < LengthSteps; ++i)
             sum += (i % 2 == 1 ? 4f : 2f) * DerivAt(i * h).magnitude;
         return sum * h / 3f;
     }

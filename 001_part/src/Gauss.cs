@@ -5,11 +5,11 @@ using UnityEngine;
 
 public class Gauss
 {
-    const float cSteepness = 10f;
+    const float Steepness = 10f;
 
     static float Logistic(float x)
     {
-        return 1f / (1f + Mathf.Exp(-cSteepness * (x - 0.5f)));
+        return 1f / (1f + Mathf.Exp(-Steepness * (x - 0.5f)));
     }
 
     public static float NormalizedLogisticCurve(float x)
