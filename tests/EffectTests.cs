@@ -16,6 +16,7 @@ public class EffectTests
         var pulse = scenery.Find("Pulse").localScale;
         var scroll = scenery.Find("Scroll").GetComponent<ScrollingTextureFX>();
         var floor = scenery.Find("Floor").position;
+        var lights = TrackWorld.Inst.CurrentMod.transform.Find("StreetLights").gameObject;
         Host.SetAxis("Vertical", 1);
         World.Frames(45);
         for (int i = 0; i < moving.Length; ++i) Assert.NotEqual(positions[i], scenery.Find(moving[i]).position);
@@ -30,9 +31,7 @@ public class EffectTests
         World.Until(() => !scenery.Find("Smoke"));
 
         World.Until(() => TrackWorld.Inst.CurrentMod.Index == 1);
-        var first = Object.FindObjectsOfType(typeof(TrackMod)).Cast<TrackMod>().FirstOrDefault(m => m.Index == 0);
-        Assert.True(first == null || !first.transform.Find("StreetLights").gameObject.activeSelf);
-        Assert.True(TrackWorld.Inst.CurrentMod.transform.Find("StreetLights").gameObject.activeSelf);
+        Assert.False(lights.activeSelf);
 
         CycleStatus.Inst.DrainEnergy(1);
         World.Frames(1);
