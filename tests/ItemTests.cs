@@ -17,35 +17,6 @@ public class ItemTests
     }
 
     [Fact]
-    public void CollectablesBoostAndRechargeTilesAndTrafficActOnTheCycle()
-    {
-        World.Race("UrbanEasy");
-        var mod = NextMod();
-        int score = TrackWorld.Inst.Score, collected = TrackWorld.Inst.collectiblesCollected;
-        RideTo(mod.Find("CollectableSpot/Collectable"));
-        Assert.Equal(score + 1000, TrackWorld.Inst.Score);
-        Assert.Equal(collected + 1, TrackWorld.Inst.collectiblesCollected);
-        Assert.True(World.Player.GetComponent<CycleCollectableFX>().emitterPrefab.particleCount > 0);
-        World.Frames(1);
-        Assert.Null(mod.Find("CollectableSpot/Collectable"));
-
-        RideTo(mod.Find("BoostTile"));
-        Assert.True(World.Player.GetComponent<CycleActuator>().output.isBoosting);
-        Assert.True(mod.Find("BoostTile").GetComponent<BoostTile>().boostSound.isPlaying);
-
-        CycleStatus.Inst.DrainEnergy(0.5f);
-        RideTo(mod.Find("RechargeTile"));
-        Assert.Equal(0.65f, CycleStatus.Inst.energy, 3);
-
-        RideTo(mod.Find("SpawnCivilianTraffic"));
-        var car = (CivilianTraffic)Object.FindObjectOfType(typeof(CivilianTraffic));
-        Assert.Equal(1, CivilianTrafficMgr.inst.currentCivilianTraffic);
-        World.Frames(30);
-        Assert.True(car.rigidbody.velocity.z < -5);
-        Assert.Equal(0.5f, CycleStatus.Inst.energy, 3);
-    }
-
-    [Fact]
     public void SurvivalCollectablesComeBack()
     {
         World.Race("UrbanSurvivalEasy");

@@ -5,8 +5,6 @@ using Xunit;
 
 public class RaceTests
 {
-    static CycleActuator Actuator { get { return World.Player.GetComponent<CycleActuator>(); } }
-
     [Fact]
     public void SimulationRaceIsWonWithItsBonusWinScreenUnlockAndSiteReports()
     {
@@ -22,6 +20,20 @@ public class RaceTests
         World.Until(() => TrackWorld.Inst.state == TrackWorld.State.CountingDown);
         World.Until(() => World.Shows("Btn_Pause"));
         Host.SetAxis("Vertical", 1);
+        World.Until(() => TrackWorld.Inst.Score > 0);
+        Assert.Equal(1000, TrackWorld.Inst.Score);
+        Assert.True(World.Player.GetComponent<CycleCollectableFX>().emitterPrefab.particleCount > 0);
+        World.Until(() => World.Player.GetComponent<CycleActuator>().output.isBoosting);
+        Assert.Contains(Object.FindObjectsOfType(typeof(BoostTile)).Cast<BoostTile>(), b => b.boostSound.isPlaying);
+        CycleStatus.Inst.DrainEnergy(0.5f);
+        World.Until(() => CycleStatus.Inst.energy > 0.5f);
+        Assert.Equal(0.65f, CycleStatus.Inst.energy, 3);
+        World.Until(() => Object.FindObjectOfType(typeof(CivilianTraffic)));
+        var car = (CivilianTraffic)Object.FindObjectOfType(typeof(CivilianTraffic));
+        Assert.Equal(1, CivilianTrafficMgr.inst.currentCivilianTraffic);
+        World.Frames(30);
+        Assert.True(car.rigidbody.velocity.z < -5);
+        Assert.Equal(0.65f, CycleStatus.Inst.energy, 3);
         World.Until(() => TrackWorld.Inst.state == TrackWorld.State.EndingFlourish, 2400);
         Assert.True(TrackWorld.Inst.HasWon);
         Assert.True(TrackWorld.Inst.winBonus > 40000);

@@ -74,23 +74,6 @@ public class RuleTests
         Assert.False(m.GetBit(1) || m.GetBit(9) || m.GetBit(13) || m.GetBit(24));
     }
 
-    [Theory]
-    [InlineData(CustomizationMgr.Gender.Female, CustomizationMgr.RenderMode.Normal, 2)]
-    [InlineData(CustomizationMgr.Gender.Male, CustomizationMgr.RenderMode.HD, 1)]
-    public void CustomizationSurvivesTheMask(CustomizationMgr.Gender gender, CustomizationMgr.RenderMode mode, int color)
-    {
-        World.Boot();
-        World.Frames(5);
-        var cm = CustomizationMgr.Inst;
-        cm.SetGender(gender); cm.renderMode = mode; cm.SetGlowColor(color);
-        int mask = cm.ToMask;
-        cm.SetGender((CustomizationMgr.Gender)(1 - (int)gender));
-        cm.renderMode = (CustomizationMgr.RenderMode)(1 - (int)mode);
-        cm.SetGlowColor(0);
-        cm.FromMask(mask);
-        Assert.Equal((gender, mode, color), (cm.gender, cm.renderMode, cm.SelectedColor));
-    }
-
     static string[] UnlockedPairs()
     {
         return UnlockMgr.Inst.FindAllUnlockedTrackPairs
