@@ -385,7 +385,7 @@ public static class Example
         var gameObj = Obj("Game");
         var game = gameObj.AddComponent<Game>();
         gameObj.GetComponent<ResourceMgr>().publishData = PublishData;
-        game.ComputeGameData(PublishData);
+        if (!Application.isEditor) game.ComputeGameData(PublishData);
         game.cachedModData = Mods.Select(m => m.Clone()).ToArray();
         gameObj.AddComponent<UnlockMgr>().trackUnlockedGuiPrefab = Get<AnimationFX>("notify");
         gameObj.AddComponent<LocalizationMgr>();
@@ -394,7 +394,6 @@ public static class Example
         custom.blackGuardColor = Color.red;
         custom.secretColor = Color.white;
         custom.playerMaterials = new[] { Get<Animation>("MalePose").transform.Find(CycleFX.CycleMeshName).GetComponent<SkinnedMeshRenderer>().sharedMaterial };
-        gameObj.AddComponent<AchievementMgr>();
         gameObj.AddComponent<CyteraMgr>();
         Obj("MinigameAPIWrapper").AddComponent<MinigameAPIWrapper>();
         Obj("LogUI").AddComponent<LogUI>();
@@ -467,6 +466,7 @@ public static class Example
         tw.panOverSeconds = 1;
         world.AddComponent<CollectableSFX>().collectableSound = Sound(world);
         world.AddComponent<CivilianTrafficMgr>();
+        Obj("AchievementMgr").AddComponent<AchievementMgr>();
 
         // Scenery with each scene effect.
         var scenery = Obj("Scenery", null, 0, 0, -50).transform;

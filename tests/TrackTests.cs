@@ -19,11 +19,12 @@ public class TrackTests
         World.Race("UrbanEasy");
         Host.SetAxis("Vertical", 0.4f);
         World.Until(() => TrackWorld.Inst.Score > 0);
+        Host.SetAxis("Vertical", 0);
         World.Frames(60);
         var actuator = World.Player.GetComponent<CycleActuator>();
         Assert.True(World.Shows(Mathf.CeilToInt(actuator.output.unclampedSpeed * 1.2f).ToString()));
         Assert.True(World.Shows(((int)TrackWorld.Inst.playerTime).ToString("00")));
-        Assert.Contains(Host.Screen, d => d.text != null && d.text.Length == 7 && d.text.StartsWith("000") && d.text != "0000000");
+        World.Until(() => World.Shows(HudUI.MakeIntoScore(TrackWorld.Inst.Score)));
         Host.SetButton("LeftCtrl", true);
         World.Click("Btn_Mute");
         Assert.True(AudioListener.pause && World.Shows("Btn_MuteOff"));
@@ -50,6 +51,11 @@ public class TrackTests
         World.Click("Btn_Restart");
         World.Until(() => Application.loadedLevelName == "LightCycleTrampoline");
         World.Until(() => TrackWorld.Inst && TrackWorld.Inst.state == TrackWorld.State.Racing, 2400);
+        World.Click("Btn_Pause");
+        World.Click("Btn_MainMenu");
+        World.Until(() => World.Shows("Btn_Yes"));
+        Host.PressKey(KeyCode.P);
+        World.Until(() => !World.Shows("Btn_Resume") && !World.Shows("Btn_Yes"));
         World.Click("Btn_Pause");
         World.Click("Btn_MainMenu");
         World.Click("Btn_No");
