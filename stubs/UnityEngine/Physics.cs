@@ -83,8 +83,6 @@ namespace UnityEngine
                 return null;
             }
         }
-
-        public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
     }
 
     public class BoxCollider : Collider
@@ -92,8 +90,6 @@ namespace UnityEngine
         public Vector3 center, size = Vector3.one;
 
         public Vector3 extents { get { return size * 0.5f; } set { size = value * 2; } }
-
-        public override Bounds bounds { get { Vector3 min, max; WorldBox(out min, out max); return new Bounds((min + max) * 0.5f, max - min); } }
 
         internal void WorldBox(out Vector3 min, out Vector3 max)
         {
@@ -189,10 +185,9 @@ namespace UnityEngine
             return top > float.MinValue;
         }
 
-        public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true)
+        public static void IgnoreCollision(Collider collider1, Collider collider2)
         {
-            if (ignore) sIgnored.Add(new Pair(collider1, collider2));
-            else sIgnored.Remove(new Pair(collider1, collider2));
+            sIgnored.Add(new Pair(collider1, collider2));
         }
 
         internal static void Step()
