@@ -26,12 +26,22 @@ public static class Example
     // The tracks and their mods, as the editor's publish data names them.
     static readonly TrackMod.Data[] Mods = {
         ModData("Straight_A", 1, 8), ModData("Straight_B", 1, 8), ModData("Straight_C", 1, 8),
-        ModData("Arena_A", 4, 4), ModData("Arena_B", 4, 4) };
+        HalfRing("Arena_A"), HalfRing("Arena_B") };
 
     static TrackMod.Data ModData(string id, int width, int length)
     {
         return new TrackMod.Data { id = id, voxelSizeX = width, voxelSizeZ = length,
             enterSide = VoxelAABB.Side.South, exitSide = VoxelAABB.Side.North };
+    }
+
+    // Half a ring: in at the south-west heading north, round, and out at the south-east heading
+    // south, so that two of them, attached as the game attaches mods, close the ring.
+    static TrackMod.Data HalfRing(string id)
+    {
+        var data = ModData(id, 18, 16);
+        data.exitSide = VoxelAABB.Side.South;
+        data.exitPosition = data.voxelSizeX;
+        return data;
     }
 
     // Starts the game as the player (or the editor) would: the boot scene, then frames.
@@ -513,6 +523,13 @@ public static class Example
         var field = root.GetComponent<FlowField>();
         field.width = width;
         field.nodes = new[] { Obj("Node0", t, mid).transform, Obj("Node1", t, mid, 0, length / 2).transform, Obj("Node2", t, mid, 0, length).transform };
+        if (data.exitSide == VoxelAABB.Side.South)
+        {
+            // Nodes every 45 degrees round the half ring.
+            float r = 0.5f * width - mid;
+            field.nodes = Enumerable.Range(0, 5).Select(k => Obj("Node" + k, t, mid + r + r * Mathf.Cos(Mathf.PI * (1 - k / 4f)), 0, r * Mathf.Sin(Mathf.PI * (1 - k / 4f))).transform).ToArray();
+            for (int k = 0; k < 5; ++k) field.nodes[k].localRotation = Quaternion.Euler(0, 45 * k, 0);
+        }
 
         var spot = Obj("CollectableSpot", t, mid, 0, 30);
         var collectable = Obj("Collectable", spot.transform);

@@ -92,7 +92,7 @@ public class MenuTests
         World.Until(() => World.Shows("Urban Grid"));
         Assert.True(World.Shows("Btn_Track1") && World.Shows("Btn_Track2") && !World.Shows("Btn_Track3"));
         World.Click("Btn_Track2");
-        World.Until(() => World.Shows("Two wide halls: ride three laps."));
+        World.Until(() => World.Shows("A wide ring: ride three laps."));
         World.Click("Btn_Go");
         World.Until(() => World.Shows("Btn_Simulation"));
         var ui = Object.FindObjectOfType(typeof(MainMenuUI));

@@ -78,21 +78,18 @@ public class RaceTests
     }
 
     [Fact]
-    public void ArenaCountsLapsShowsTheBannerAndEndsAfterTheLast()
+    public void ArenaIsLappedByRidingRoundTheRingWithTheBannerAndEndsAfterTheLastLap()
     {
         var world = World.Race("ArenaEasy");
-        var mods = Object.FindObjectsOfType(typeof(TrackMod)).Cast<TrackMod>().OrderBy(m => m.Index).ToArray();
-        for (int lap = 1; lap <= 3; ++lap)
+        Host.SetAxis("Vertical", 0.6f);
+        Host.SetAxis("Horizontal", 1);
+        for (int lap = 1; lap < 3; ++lap)
         {
-            foreach (var mod in new[] { mods[1], mods[0] })
-            {
-                World.Player.transform.position = mod.playerStartLocation.position + new Vector3(0, 0, 40);
-                World.Frames(3);
-            }
-            Assert.Equal(lap, world.currentLap);
-            if (lap < 3) World.Until(() => World.Shows("Lap") && World.Shows((lap + 1).ToString()));
+            World.Until(() => world.currentLap == lap, 3000);
+            World.Until(() => World.Shows("Lap") && World.Shows((lap + 1).ToString()));
         }
-        World.Until(() => world.state == TrackWorld.State.EndingFlourish);
+        World.Until(() => world.state == TrackWorld.State.EndingFlourish, 3000);
         Assert.True(world.HasWon);
+        Assert.Equal(3, world.currentLap);
     }
 }
