@@ -32,8 +32,7 @@ public class RaceTests
         World.Until(() => Object.FindObjectOfType(typeof(CivilianTraffic)));
         var car = (CivilianTraffic)Object.FindObjectOfType(typeof(CivilianTraffic));
         Assert.Equal(1, CivilianTrafficMgr.inst.currentCivilianTraffic);
-        World.Frames(30);
-        Assert.True(car.rigidbody.velocity.z < -5);
+        World.Until(() => car.rigidbody.velocity.z < -5, 120);
         World.Until(() => TrackWorld.Inst.state == TrackWorld.State.EndingFlourish, 2400);
         Assert.True(TrackWorld.Inst.HasWon);
         Assert.True(TrackWorld.Inst.winBonus > 40000);

@@ -42,6 +42,8 @@ namespace UnityEngine
         {
             if (!isKinematic)
             {
+                // Grounded wheels take away the sideways slide the body carries into the step;
+                // this step's forces and pushes still move it.
                 Vector3 v = velocity;
                 foreach (WheelCollider wheel in GetComponentsInChildren<WheelCollider>())
                     if (wheel.isGrounded)
