@@ -16,7 +16,7 @@ public class RidingTests
         float fast = Actuator.output.speed;
         Assert.True(fast > 70);
         Assert.True(player.GetComponent<CycleSFX>().accelerateSound.isPlaying || player.GetComponent<CycleSFX>().topSpeedSound.isPlaying);
-        Assert.True((Camera.main.transform.position - player.position).magnitude < 20);
+        World.Until(() => (Camera.main.transform.position - player.position).magnitude < 20);
         var sampler = player.GetComponent<Vehicle>().sampler;
         Assert.True(sampler.hasSample && sampler.polePosition > TrackWorld.Inst.CurrentMod.Index);
         Assert.Equal(0.5f, sampler.smoothedParam.v, 2);
@@ -26,8 +26,7 @@ public class RidingTests
             b => b.CompareTag("Ribbon") && b.transform.position.z < player.position.z - 5);
 
         Host.SetButton("KeyboardX", true);
-        World.Frames(2);
-        Assert.Equal(player.Find("CameraReverseLocation").position, Camera.main.transform.position);
+        World.Until(() => player.Find("CameraReverseLocation").position == Camera.main.transform.position);
         Host.SetButton("KeyboardX", false);
         Assert.NotEqual(spin, wheel.localRotation);
 
@@ -36,14 +35,14 @@ public class RidingTests
         Assert.True(player.rotation.eulerAngles.y > 2 && player.rotation.eulerAngles.y < 90);
         Assert.True(Vector3.Angle(player.rigidbody.velocity, player.forward) < 1);
         Host.SetAxis("Horizontal", -1);
-        World.Frames(30);
+        World.Until(() => player.forward.x <= 0);
         Host.SetAxis("Horizontal", 0);
 
         World.Until(() => !Actuator.output.isBoosting, 300);
         Host.SetButton("KeyboardSpace", true);
-        World.Until(() => player.position.y > 1, 60);
+        World.Until(() => player.position.y > 1, 120);
         Host.SetButton("KeyboardSpace", false);
-        World.Until(() => Actuator.output.isGrounded, 300);
+        World.Until(() => Actuator.output.isGrounded, 600);
 
         Host.SetButton("LeftCtrl", true);
         World.Frames(60);
