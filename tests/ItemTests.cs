@@ -33,12 +33,18 @@ public class ItemTests
         World.Race("UrbanEasy");
         CycleStatus.Inst.DrainEnergy(0.1f);
         World.Click("Btn_Pause");
-        World.Click("Btn_Restart");
-        World.Until(() => Application.loadedLevelName == "LightCycleTrampoline");
-        World.Until(() => TrackWorld.Inst && TrackWorld.Inst.state == TrackWorld.State.Racing, 2400);
-        TrackWorld.Inst.collectiblesCollected = TrackWorld.Inst.collectiblesSpawned;
-        Host.SetAxis("Vertical", 1);
-        World.Until(() => World.Shows("No damage taken"), 2400);
+        // A guard's ribbon can damage a race too: race again until one is flawless.
+        for (bool damaged = true; damaged; )
+        {
+            World.Click(World.Shows("Btn_PlayAgain") ? "Btn_PlayAgain" : "Btn_Restart");
+            World.Until(() => Application.loadedLevelName == "LightCycleTrampoline");
+            World.Until(() => TrackWorld.Inst && TrackWorld.Inst.state == TrackWorld.State.Racing, 2400);
+            TrackWorld.Inst.collectiblesCollected = TrackWorld.Inst.collectiblesSpawned;
+            Host.SetAxis("Vertical", 1);
+            damaged = false;
+            World.Until(() => (damaged |= CycleStatus.Inst && CycleStatus.Inst.energy < 1) || World.Shows("No damage taken"), 2400);
+            if (damaged) World.Until(() => World.Shows("Btn_PlayAgain"), 2400);
+        }
         World.Until(() => World.Shows("All collectibles gathered") || World.Shows("All black guards derezzed"), 2400);
         string site = World.Out.ToString();
         Assert.Contains("[site] submitGameEvent Gathered All Collectibles", site);
