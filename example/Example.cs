@@ -522,7 +522,6 @@ public static class Example
         Box(Obj("Ground", t, width / 2, -0.5f, length / 2), new Vector3(width, 1, length), false);
         var field = root.GetComponent<FlowField>();
         field.width = width;
-        field.nodes = new[] { Obj("Node0", t, mid).transform, Obj("Node1", t, mid, 0, length / 2).transform, Obj("Node2", t, mid, 0, length).transform };
         if (data.exitSide == VoxelAABB.Side.South)
         {
             // Nodes every 45 degrees round the half ring.
@@ -530,6 +529,7 @@ public static class Example
             field.nodes = Enumerable.Range(0, 5).Select(k => Obj("Node" + k, t, mid + r + r * Mathf.Cos(Mathf.PI * (1 - k / 4f)), 0, r * Mathf.Sin(Mathf.PI * (1 - k / 4f))).transform).ToArray();
             for (int k = 0; k < 5; ++k) field.nodes[k].localRotation = Quaternion.Euler(0, 45 * k, 0);
         }
+        else field.nodes = new[] { Obj("Node0", t, mid).transform, Obj("Node1", t, mid, 0, length / 2).transform, Obj("Node2", t, mid, 0, length).transform };
 
         var spot = Obj("CollectableSpot", t, mid, 0, 30);
         var collectable = Obj("Collectable", spot.transform);
