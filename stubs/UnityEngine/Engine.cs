@@ -210,6 +210,7 @@ namespace UnityEngine
             float delta = seconds * Time.timeScale;
             RunStarts();
 
+            Physics.sGround = null;
             Time.sFixedAccumulator += delta;
             while (Time.sFixedAccumulator >= Time.fixedDeltaTime && Time.fixedDeltaTime > 0)
             {

@@ -163,10 +163,11 @@ namespace UnityEngine
 
         static HashSet<Pair> sIgnored = new HashSet<Pair>();
         static HashSet<Pair> sOverlaps = new HashSet<Pair>();
-        static List<(Vector3 min, Vector3 max)> sGround;
+        internal static List<(Vector3 min, Vector3 max)> sGround;
 
         // The highest top of the static, non-trigger box colliders under a point that is not more
-        // than a step above it: the scene's ground there. The boxes are gathered once a fixed step.
+        // than a step above it: the scene's ground there. The boxes are gathered once a frame, before
+        // its fixed steps (Engine.Frame forgets the last frame's).
         internal static bool Ground(Vector3 point, out float top)
         {
             if (sGround == null)
@@ -194,7 +195,6 @@ namespace UnityEngine
 
         internal static void Step()
         {
-            sGround = null;
             foreach (Rigidbody body in Object.FindObjectsOfType(typeof(Rigidbody)))
                 body.Integrate(Time.fixedDeltaTime);
 
@@ -231,7 +231,6 @@ namespace UnityEngine
                     SendPair(p, "OnTriggerExit", p.b, p.a);
             sOverlaps = overlaps;
             sIgnored.RemoveWhere(p => p.a == null || p.b == null);
-            sGround = null;
         }
 
         static void SendPair(Pair p, string message, object toA, object toB)
