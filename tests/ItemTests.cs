@@ -4,27 +4,17 @@ using Xunit;
 
 public class ItemTests
 {
-    static void RideTo(Transform target)
-    {
-        var player = World.Player.transform;
-        player.position = target.position - 3 * player.forward;
-        World.Frames(3);
-    }
-
-    static Transform NextMod()
-    {
-        return Object.FindObjectsOfType(typeof(TrackMod)).Cast<TrackMod>().First(m => m.Index == TrackWorld.Inst.CurrentMod.Index + 1).transform;
-    }
-
     [Fact]
     public void SurvivalCollectablesComeBack()
     {
         World.Race("UrbanSurvivalEasy");
-        var spot = NextMod().Find("CollectableSpot");
-        RideTo(spot.Find("Collectable"));
-        Assert.Equal(500, TrackWorld.Inst.Score);
-        Assert.False(spot.Find("Collectable").gameObject.activeSelf);
-        World.Until(() => spot.Find("Collectable").gameObject.activeSelf, 600);
+        var next = Object.FindObjectsOfType(typeof(TrackMod)).Cast<TrackMod>().First(m => m.Index == TrackWorld.Inst.CurrentMod.Index + 1);
+        var collectable = next.transform.Find("CollectableSpot/Collectable").gameObject;
+        Host.SetAxis("Vertical", 0.3f);
+        World.Until(() => !collectable.activeSelf);
+        Host.SetButton("LeftCtrl", true);
+        Assert.Equal(500, TrackWorld.Inst.Score - 2500 * TrackWorld.Inst.blackGuardsDerezzed);
+        World.Until(() => collectable.activeSelf);
     }
 
     [Fact]
@@ -39,7 +29,6 @@ public class ItemTests
             World.Click(World.Shows("Btn_PlayAgain") ? "Btn_PlayAgain" : "Btn_Restart");
             World.Until(() => Application.loadedLevelName == "LightCycleTrampoline");
             World.Until(() => TrackWorld.Inst && TrackWorld.Inst.state == TrackWorld.State.Racing, 2400);
-            TrackWorld.Inst.collectiblesCollected = TrackWorld.Inst.collectiblesSpawned;
             Host.SetAxis("Vertical", 1);
             damaged = false;
             World.Until(() => (damaged |= CycleStatus.Inst && CycleStatus.Inst.energy < 1) || World.Shows("No damage taken"), 2400);

@@ -6,6 +6,11 @@ public class RidingTests
 {
     static CycleActuator Actuator { get { return World.Player.GetComponent<CycleActuator>(); } }
 
+    static bool WayIsClear(Vehicle.Sampler player)
+    {
+        return Time.timeScale == 1 && BlackGuardMgr.Inst.guards.All(g => g.Cycle.sampler.polePosition < player.polePosition);
+    }
+
     [Fact]
     public void CycleRidesSteersJumpsBrakesAndTrailsItsRibbon()
     {
@@ -30,15 +35,18 @@ public class RidingTests
         Host.SetButton("KeyboardX", false);
         Assert.NotEqual(spin, wheel.localRotation);
 
+        // A guard ahead lays its ribbon across the way, and a ribbon pushes the cycle sideways, out of
+        // a turn or off the track in a jump: steer and jump only while no guard is ahead. Steering
+        // right takes the cycle off the line of the boost tiles, which would keep it boosting.
+        World.Until(() => WayIsClear(sampler), 2400);
         Host.SetAxis("Horizontal", 1);
-        World.Frames(30);
+        World.Until(() => sampler.smoothedParam.v > 0.6f && Vector3.Angle(player.rigidbody.velocity, player.forward) < 1, 120);
         Assert.True(player.rotation.eulerAngles.y > 2 && player.rotation.eulerAngles.y < 90);
-        Assert.True(Vector3.Angle(player.rigidbody.velocity, player.forward) < 1);
         Host.SetAxis("Horizontal", -1);
         World.Until(() => player.forward.x <= 0);
         Host.SetAxis("Horizontal", 0);
 
-        World.Until(() => !Actuator.output.isBoosting, 300);
+        World.Until(() => !Actuator.output.isBoosting && WayIsClear(sampler), 2400);
         Host.SetButton("KeyboardSpace", true);
         World.Until(() => player.position.y > 1, 120);
         Host.SetButton("KeyboardSpace", false);

@@ -100,15 +100,27 @@ public class TrackTests
     public void BlackGuardsChaseAcrossModsAndDerezOnTheRibbonForPoints()
     {
         World.Race("UrbanSurvivalEasy");
-        Host.SetAxis("Vertical", 0.6f);
-        var player = World.Player.GetComponent<Vehicle>();
+        // Much faster, and a guard that misses the ribbon where it spawns falls out of the player's
+        // neighbourhood before it gets up to speed; at this speed they keep up, pass, and run into
+        // the ribbon on the player's line. Their ribbons drain the cycle too: then it races again.
+        Host.SetAxis("Vertical", 0.45f);
         var mods = new System.Collections.Generic.Dictionary<BlackGuard, int>();
         bool chased = false, followed = false, popup = false, slowed = false, deres = false;
-        int score = 0, points = 0;
+        int score = 0, derezzed = 0, collected = 0, points = 0;
         World.Until(() =>
         {
-            if (TrackWorld.Inst.blackGuardsDerezzed > 0 && points == 0) points = TrackWorld.Inst.Score - score;
-            score = TrackWorld.Inst.Score;
+            if (!World.Player)
+            {
+                World.Click("Btn_PlayAgain");
+                World.Until(() => TrackWorld.Inst && TrackWorld.Inst.state == TrackWorld.State.Racing, 2400);
+            }
+            var world = TrackWorld.Inst;
+            var player = World.Player.GetComponent<Vehicle>();
+            // A derez's points, unless a collectable is gathered in the same frame.
+            if (world.blackGuardsDerezzed > derezzed && world.collectiblesCollected == collected) points = world.Score - score;
+            score = world.Score;
+            derezzed = world.blackGuardsDerezzed;
+            collected = world.collectiblesCollected;
             popup |= World.Shows("2500");
             slowed |= Time.timeScale < 1;
             deres |= GameObject.Find("GuardDeres(Clone)");
@@ -123,8 +135,8 @@ public class TrackTests
             Assert.Equal(Breadcrumbs(player.GetComponent<Ribbon>()) + BlackGuardMgr.Inst.guards.Sum(g => Breadcrumbs(g.Ribbon)),
                 GameObject.FindObjectsOfType(typeof(BoxCollider)).Count(b => ((BoxCollider)b).CompareTag("Ribbon")));
             Assert.True(Object.FindObjectsOfType(typeof(BlackGuard)).Length <= BlackGuardMgr.MaxCount);
-            return chased && followed && popup && slowed && deres;
-        }, 5400);
+            return chased && followed && popup && slowed && deres && points > 0;
+        }, 10800);
         Assert.True(AchievementMgr.Inst.spawnedBlackGuards > 0);
         Assert.Equal(2500, points);
     }
