@@ -100,8 +100,8 @@ public class TrackTests
     public void BlackGuardsChaseAcrossModsAndDerezOnTheRibbonForPoints()
     {
         World.Race("UrbanSurvivalEasy");
-        // Much faster, and a guard that misses the ribbon where it spawns falls out of the player's
-        // neighbourhood before it gets up to speed; at this speed they keep up, pass, and run into
+        // Ridden much faster, a guard that misses the ribbon where it spawns falls out of the player's
+        // neighbourhood before it gets up to speed; at this speed guards keep up, pass, and run into
         // the ribbon on the player's line. Their ribbons drain the cycle too: then it races again.
         Host.SetAxis("Vertical", 0.45f);
         var mods = new System.Collections.Generic.Dictionary<BlackGuard, int>();
