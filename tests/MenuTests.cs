@@ -146,6 +146,7 @@ public class MenuTests
     [Fact]
     public void EditorComputesTheGameDataAndStartsTheInitialTrack()
     {
+        typeof(MainMenuFX).GetField("firstTime", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
         World.Boot(editor: true, track: "UrbanHard");
         World.Until(() => TrackWorld.Inst && TrackWorld.Inst.state == TrackWorld.State.Racing, 2400);
         Assert.Equal("UrbanHard", Game.Inst.CurrTrack.id);
@@ -154,5 +155,12 @@ public class MenuTests
         Assert.Equal("Straight_C", Game.Inst.mods[Game.Inst.CurrTrack.bootstrapMods[0]].id);
         Assert.Equal(CyteraMgr.Status.Uninitialized, CyteraMgr.Inst.status);
         Assert.Equal("Distance", LocalizationMgr.Inst["Distance"]);
+
+        // The first menu visit after a race skips the intro and leaves the camera where it stands.
+        World.Click("Btn_Pause");
+        World.Click("Btn_MainMenu");
+        World.Click("Btn_Yes");
+        World.Until(() => World.Shows("Btn_Track1"));
+        Assert.Null(Camera.main.transform.parent);
     }
 }

@@ -1,6 +1,6 @@
 /// <summary>
 /// Holds the live civilian car count; the last enabled instance becomes the static inst, and
-/// ReachedLimit is true only once the count exceeds the maximum, e.g. 4 with max 3.
+/// ReachedLimit is true once the count reaches the maximum, e.g. 3 with max 3.
 /// </summary>
 [System.Serializable]
 public  class CivilianTrafficMgr :  UnityEngine.MonoBehaviour
@@ -20,7 +20,7 @@ public  class CivilianTrafficMgr :  UnityEngine.MonoBehaviour
 	public bool ReachedLimit(
 		)
 	{
-		return currentCivilianTraffic > maxCivilianTraffic;
+		return currentCivilianTraffic >= maxCivilianTraffic;
 	}
 
 	public void Main(

@@ -192,6 +192,11 @@ public class MainMenuFX
 		self_.initialCameraPosition = self_.cameraRoot.position;
 		self_.initialCameraRotation = self_.cameraRoot.rotation;
 
+		if (Game.Inst && Game.Inst.Attribs.ContainsKey("SkipIntro"))
+		{
+			MainMenuFX.firstTime = false;
+		}
+
 		// On the first visit with an intro prefab, the camera is parented to the intro animation
 		// and zeroed so the MainMenuCameraTrack clip drives it; it is unparented and restored to
 		// its saved pose after the intro.
@@ -213,11 +218,6 @@ public class MainMenuFX
 		self_.ribbon = (Ribbon) GetComponent(typeof(Ribbon));
 		self_.ribbon.enabled = false;
 		// Disable for the main menu
-
-		if (Game.Inst && Game.Inst.Attribs.ContainsKey("SkipIntro"))
-		{
-			MainMenuFX.firstTime = false;
-		}
 
 		if (MainMenuFX.firstTime && self_.bikeResPrefab)
 		{

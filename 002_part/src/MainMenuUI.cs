@@ -38,7 +38,7 @@ public class MainMenuUI : MonoBehaviour {
 		if (buffering) {
 			if (gui) gui.hide = false;
 			if (modalDialog) modalDialog.hide = false;
-			Destroy(buffering);
+			Destroy(buffering.gameObject);
 			buffering = null;
 		}
 	}

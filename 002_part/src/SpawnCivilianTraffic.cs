@@ -4,7 +4,7 @@ using UnityEngine;
 public class SpawnCivilianTraffic : MonoBehaviour {
 	public CivilianTraffic vehicleToSpawn;
 	public float vehicleSpeed;
-	public int spawnProbability;
+	public float spawnProbability;
 	public bool oppositeTraffic;
 
 	public SpawnCivilianTraffic()

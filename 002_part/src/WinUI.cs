@@ -77,7 +77,7 @@ public class WinUI : MonoBehaviour
         {
             anim["Txt_GradeLetter"].ShowLocalizedText("Rank4");
         }
-        else if (temp == 8 || temp == 9)
+        else if (temp >= 8)
         {
             anim["Txt_GradeLetter"].ShowLocalizedText("Rank5");
         }
