@@ -68,6 +68,8 @@ public class RuleTests
         m.Pack(10, 12, 13);    // wider than the field: cut to 3 bits
         m.Pack(25, 31, 100);   // sets bit 31
         Assert.Equal(100, m.Unpack(2, 8));
+        m.Pack(2, 8, 7);       // a new value takes the old one's place
+        Assert.Equal(7, m.Unpack(2, 8));
         Assert.Equal(5, m.Unpack(10, 12));
         Assert.Equal(100, m.Unpack(25, 31));
         Assert.True(m.GetBit(0));

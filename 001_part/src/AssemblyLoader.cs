@@ -33,6 +33,7 @@ public class AssemblyLoader : MonoBehaviour
         } else {
             err = www.error;
         }              
+        www.Dispose();
         callback(assembly, err);
     }
 }

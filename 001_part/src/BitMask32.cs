@@ -51,8 +51,8 @@ public struct BitMask32
     /// </summary>
     public void Pack(int startIndex, int endIndex, int n)
     {
-        // range gets gap low bits set, so Pack(4, 6, 5) gives range 0b111, keeps 5 and ORs 0x50
-        // into mask; bits already set in the field stay set.
+        // range gets gap low bits set, so Pack(4, 6, 5) gives range 0b111, keeps 5, clears the
+        // field's bits and ORs 0x50 into mask.
         int gap = endIndex - startIndex + 1;
         int range = 0;
         for(int i = 0 ; i < gap ; i++)
@@ -60,7 +60,7 @@ public struct BitMask32
             range |= (1 << (i & 31));
         }
         n &= range;
-        mask |= n << (startIndex & 31);
+        mask = (mask & ~(range << (startIndex & 31))) | (n << (startIndex & 31));
     }
 
 

@@ -178,7 +178,7 @@ public class CyteraMgr : MonoBehaviour
                 time += Time.deltaTime;
             }
 
-            if ( time > initializationTimeoutSeconds )
+            if ( !res.complete )
             {
                 Debug.LogWarning ("CyteraAPI:Timeout");
 

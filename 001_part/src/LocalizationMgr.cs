@@ -90,11 +90,15 @@ public class LocalizationMgr : MonoBehaviour
             yield return null;
             WWW www = new WWW(PathUtil.ToURL(Game.Inst.localizationFileName));
             yield return www;
+            isPending = false;
             if (www.error != null)
+            {
+                www.Dispose();
                 yield break;
+            }
             Mono.Xml.SmallXmlParser handler = new Mono.Xml.SmallXmlParser();
             handler.Parse(new StringReader(www.data), new CyteraLocalizationHandler(mLocalizationData));
-            isPending = false;
+            www.Dispose();
         }
     }
 }

@@ -86,6 +86,9 @@ public class MinigameAPIWrapper : MonoBehaviour {
     private void wrapperOnApiInit(string err) {
         if (err != "Minigame api init failed") {
             __isApiInited = true;
+            // hand on what the page sent before: the last queued message goes as the current one
+            if (__numBrainQueue > 0)
+                listenAllFlash(__brainQueue[--__numBrainQueue]);
         }
         __apiInitCallback(err);
     }
@@ -116,6 +119,8 @@ public class MinigameAPIWrapper : MonoBehaviour {
                 }
             } else {
                 UnityEngine.Debug.Log("adding to wrapper queue -- typedatas: " + typedatas);
+                if (__numBrainQueue == __brainQueue.Length)
+                    Array.Resize(ref __brainQueue, 2 * __brainQueue.Length);
                 __brainQueue[__numBrainQueue] = typedatas;
                 __numBrainQueue ++;
             }

@@ -195,7 +195,7 @@ namespace UnityEngine
         readonly string mPath;
         AssetBundle mBundle;
 
-        public byte[] bytes { get; }
+        public byte[] bytes { get; private set; }
         public string error { get; }
         public bool isDone { get { return Time.frameCount >= mDoneFrame; } }
         public string data { get { return bytes == null ? "" : System.Text.Encoding.UTF8.GetString(bytes); } }
@@ -209,6 +209,8 @@ namespace UnityEngine
             if (File.Exists(mPath)) bytes = File.ReadAllBytes(mPath);
             else error = "Couldn't open file " + mPath;
         }
+
+        public void Dispose() { bytes = null; }
 
         public AssetBundle assetBundle
         {
