@@ -134,7 +134,7 @@ public class AnimationFX : MonoBehaviour
 
 		mPrevTime = Time.realtimeSinceStartup;
 
-		data.DoUpdate(mPrevTime);
+		data.DoUpdate(time);
 
 		if (audioSource == null)
 			audioSource = gameObject.AddComponent<AudioSource>();

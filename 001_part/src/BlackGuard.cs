@@ -189,12 +189,12 @@ public class BlackGuard : MonoBehaviour
       desired.y = 0.0f;
       facing.y = 0.0f;
       desired.Normalize();
-      mDeltaAngle = Mathf.DeltaAngle(Mathf.Atan2(facing.z, facing.x), Mathf.Atan2(desired.z, desired.x));
+      mDeltaAngle = Mathf.DeltaAngle(Mathf.Atan2(facing.z, facing.x) * Mathf.Rad2Deg, Mathf.Atan2(desired.z, desired.x) * Mathf.Rad2Deg) * Mathf.Deg2Rad;
 
       Vector3 dv = -mBody.velocity + Mathf.Max(mSpeed, mIdleSpeed) * desired;
       dv.y = 0.0f;
       Vector3 force = mBody.mass * dv;
-      mBody.AddForce(force, ForceMode.Acceleration);
+      mBody.AddForce(force, ForceMode.Force);
     }
 
     mBody.AddForce(new Vector3(0.0f, -50.0f, 0.0f), ForceMode.Acceleration);
@@ -254,7 +254,7 @@ public class BlackGuard : MonoBehaviour
     {
       float simpleDiff = targetPolePosition - refPolePosition;
       float modDiff = targetPolePosition > refPolePosition ? 
-        Game.Inst.CurrTrack.bootstrapMods.Count - simpleDiff : 
+        simpleDiff - Game.Inst.CurrTrack.bootstrapMods.Count : 
         Game.Inst.CurrTrack.bootstrapMods.Count + simpleDiff;
     
       return Mathf.Abs( simpleDiff ) < Mathf.Abs( modDiff ) ? simpleDiff : modDiff;

@@ -134,7 +134,7 @@ public class CustomizationMgr : MonoBehaviour {
   bool stealthChanged = flag && EnableStealth(false);
   if (blackguardChanged || stealthChanged || (usingSecretColor != flag)) {
    usingSecretColor = flag; stealth = false;
-   SetMaterialColor(secretColor);
+   SetMaterialColor(GlowColor);
    return true;
   }
   return false;
@@ -145,7 +145,7 @@ public class CustomizationMgr : MonoBehaviour {
   bool secretColorChanged = flag && EnableSecretColor(false);
   if (blackguardChanged || secretColorChanged || stealth != flag) {
    stealth = flag;
-   SetMaterialColor(Color.black);
+   SetMaterialColor(GlowColor);
    return true;
   }
   return false;

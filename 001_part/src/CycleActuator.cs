@@ -285,7 +285,7 @@ public class CycleActuator : MonoBehaviour {
    WheelFrictionCurve curve = mCycle.frictionCurve;
    float drift = Mathf.Lerp(1, engine.driftFrictionRatio, NormalizedSpeed * NormalizedSpeed);
    curve.extremumValue = drift * mCycle.frictionCurve.extremumValue;
-   curve.asymptoteValue = drift * mCycle.frictionCurve.asymptoteSlip;
+   curve.asymptoteValue = drift * mCycle.frictionCurve.asymptoteValue;
    mCycle.ForwardFriction(ref curve);
    curve.extremumValue = thunks.sidewaysFrictionAdjustment * curve.extremumValue;
    curve.asymptoteValue = thunks.sidewaysFrictionAdjustment * curve.asymptoteValue;

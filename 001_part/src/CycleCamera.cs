@@ -251,7 +251,8 @@ public class CycleCamera : MonoBehaviour {
 	}
 	
 	void StartModalCoroutine(IEnumerator handle) {
-		mModal = StartCoroutine(handle);
+		if (mModal == null)
+			mModal = StartCoroutine(handle);
 	}
 	
 	bool ShouldOrbit {

@@ -328,7 +328,7 @@ public class CycleFX : MonoBehaviour
             mWantLandingAnim = true;
         }
 
-        if( !mActuator.output.isGrounded )
+        if( mActuator.output.isGrounded )
         {
             mWasFalling = false;
         }

@@ -36,7 +36,7 @@ public class GuiPopupFX : MonoBehaviour
 	// Tooltip: Maps a screen position to GUI space
 	public void LocationFromObject(Vector3 location)
 	{
-		this.location.x = Screen.width - location.x;
+		this.location.x = location.x;
 		this.location.y = Screen.height - location.y;
 		this.location.z = 0;
 	}

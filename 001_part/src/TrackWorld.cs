@@ -168,7 +168,7 @@ public partial class TrackWorld : MonoBehaviour
 		{
 			// When we have left a neighborhood, we need to unload tracks who now exist more
 			// than one neighborhood away from us.
-			if (mod.Index < mCurrentMod.Index && mod.Index <= mModHead)
+			if (mod.Index < mCurrentMod.Index && mod.Index >= mModHead)
 			{
 				// If we leave a neighborhood with multiple tracks, that may mean we have to
 				// unload more than one.
@@ -372,7 +372,8 @@ public partial class TrackWorld : MonoBehaviour
 		else
 			Instantiate(loseGuiPrefab);
 		
-		mHudGui.speed = -1f;
+		if (mHudGui)
+			mHudGui.speed = -1f;
 		
 		if (mWin)
 		{
@@ -396,12 +397,13 @@ public partial class TrackWorld : MonoBehaviour
 			}
 		}
 		
-		while (!mHudGui.AtStart)
+		while (mHudGui && !mHudGui.AtStart)
 		{
 			yield return null;
 		}
 		
-		Destroy(mHudGui.gameObject);
+		if (mHudGui)
+			Destroy(mHudGui.gameObject);
 	}
 	
 	void EnterBufferingState()

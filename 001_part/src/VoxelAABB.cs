@@ -175,7 +175,7 @@ public class VoxelAABB
 		float thickness = 1.0f;
 		Color color = Color.blue;
 		color.a = 0.5f;
-		Gizmos.color = Color.blue;
+		Gizmos.color = color;
 
 		if (enter.uz == 0)	// x-axis
 			scale = new Vector3(thickness, yScale, xzScale);
