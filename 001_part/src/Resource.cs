@@ -37,6 +37,7 @@ public class Resource
 
     protected virtual void Unload()
     {
+        mWWW.Dispose();
         mWWW = null;
     }
 }
