@@ -426,7 +426,7 @@ public class AnimationData : ScriptableObject
 	// Tooltip: Updates the layers for the given time and returns the button layer under the mouse, if any
 	public Layer DoUpdate(float t)
 	{
-		Layer clickedLayer = null;
+		Layer hoveredLayer = null;
 
 		// GUI space is flipped - so we need to do local flip too
 		var p = UnityEngine.Input.mousePosition;
@@ -514,12 +514,12 @@ public class AnimationData : ScriptableObject
 						layer.isUnderMouse = layer.isButton && layer.imageBounds.Contains(mp);
 
 						if (layer.isUnderMouse)
-							clickedLayer = layer;
+							hoveredLayer = layer;
 					}
 				}
 		}
 
-		return clickedLayer;
+		return hoveredLayer;
 	}
 
 

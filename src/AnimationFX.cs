@@ -152,10 +152,10 @@ public class AnimationFX : MonoBehaviour
 			ApplyTimeConstraints();
 		} // eof if !paused
 
-		var p = mHoverLayer == null;
+		var wasNotHovering = mHoverLayer == null;
 		mHoverLayer = data.DoUpdate(time);
 		if (mHoverLayer != null) // if still hovering on the button
-			if (p && mHoverLayer.onRollOver || mHoverLayer.id != mPrevButtonHover)
+			if (wasNotHovering && mHoverLayer.onRollOver || mHoverLayer.id != mPrevButtonHover)
 			{// if hover just started or continues on new button - button sound would be played once
 				mPrevButtonHover = mHoverLayer.id;
 				audioSource.clip = mHoverLayer.onRollOver;

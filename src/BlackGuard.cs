@@ -153,15 +153,15 @@ public class BlackGuard : MonoBehaviour
       return;
     }
 
-    RelativeLocation m = RelativeLocation.AroundPlayer;
+    RelativeLocation location = RelativeLocation.AroundPlayer;
     if (pole < 0.0f)
-      m = RelativeLocation.BehindPlayer;
+      location = RelativeLocation.BehindPlayer;
     else if (pole > aheadBias)
-      m = RelativeLocation.AheadOfPlayer;
+      location = RelativeLocation.AheadOfPlayer;
 
     if (mCycle.sampler.hasSample && mCycle.AnyWheelGrounded)
     {
-			switch (m)
+			switch (location)
 			{
 			case RelativeLocation.BehindPlayer:
 				{
@@ -179,7 +179,7 @@ public class BlackGuard : MonoBehaviour
       }
 
       Vector3 desired = mCycle.sampler.direction;
-      if (m == RelativeLocation.AheadOfPlayer)
+      if (location == RelativeLocation.AheadOfPlayer)
         SteerTowards(ref desired, pCycle.sampler.smoothedParam.v, pursuitBias);
       SteerTowards(ref desired, RandomV, randomBias);
 
@@ -200,9 +200,9 @@ public class BlackGuard : MonoBehaviour
     mBody.AddForce(new Vector3(0.0f, -50.0f, 0.0f), ForceMode.Acceleration);
     if (mRibbonSensor.IsColliding)
     {
-      float a = 1.0f - Mathf.Abs(Vector3.Dot(mRoot.forward, mRibbonSensor.RibbonTransform.forward));
-      float b = Mathf.Lerp(minRibbonDamagePerSecond, maxRibbonDamagePerSecond, a);
-      energy = Mathf.Clamp01(energy - b * Time.deltaTime);
+      float perpendicularity = 1.0f - Mathf.Abs(Vector3.Dot(mRoot.forward, mRibbonSensor.RibbonTransform.forward));
+      float damage = Mathf.Lerp(minRibbonDamagePerSecond, maxRibbonDamagePerSecond, perpendicularity);
+      energy = Mathf.Clamp01(energy - damage * Time.deltaTime);
 
       if (energy <= 0.0f)
       {

@@ -78,11 +78,11 @@ public class CustomizationMgr : MonoBehaviour {
 
  public int ToMask {
   get {
-   BitMask32 flag = BitMask32.Empty;
-   flag.SetBit(GenderBitIndex, gender != Gender.Female);
-   flag.SetBit(RenderBitIndex, renderMode == RenderMode.HD);
-   flag.Pack(ColorPackStartIndex, ColorPackEndIndex, glowColor);
-   return flag.mask;
+   BitMask32 bits = BitMask32.Empty;
+   bits.SetBit(GenderBitIndex, gender != Gender.Female);
+   bits.SetBit(RenderBitIndex, renderMode == RenderMode.HD);
+   bits.Pack(ColorPackStartIndex, ColorPackEndIndex, glowColor);
+   return bits.mask;
   }
  }
 
@@ -110,11 +110,11 @@ public class CustomizationMgr : MonoBehaviour {
 
  public void FromMask(int mask) {
   print(mask);
-  BitMask32 flag = new BitMask32();
-  flag.mask = mask;
-  gender = (Gender)(flag.GetBit(GenderBitIndex) ? 0 : 1);
-  renderMode = (flag.GetBit(RenderBitIndex) ? RenderMode.HD : RenderMode.Normal);
-  SetGlowColor(flag.Unpack(ColorPackStartIndex, ColorPackEndIndex));
+  BitMask32 bits = new BitMask32();
+  bits.mask = mask;
+  gender = (Gender)(bits.GetBit(GenderBitIndex) ? 0 : 1);
+  renderMode = (bits.GetBit(RenderBitIndex) ? RenderMode.HD : RenderMode.Normal);
+  SetGlowColor(bits.Unpack(ColorPackStartIndex, ColorPackEndIndex));
  }
 
  public bool EnableBlackGuard(bool flag) {

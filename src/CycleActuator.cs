@@ -350,8 +350,8 @@ public class CycleActuator : MonoBehaviour {
   }
 
   if (mRibbonSensor.IsColliding) {
-   int angle = mRibbonSensor.RelativeLocation != RibbonSensor.Location.ToTheRight ? -1 : 1;
-   mBody.AddForce(angle * thunks.ribbonForce * NormalizedSpeed * mRibbonSensor.DirectionXZ, ForceMode.VelocityChange);
+   int dir = mRibbonSensor.RelativeLocation != RibbonSensor.Location.ToTheRight ? -1 : 1;
+   mBody.AddForce(dir * thunks.ribbonForce * NormalizedSpeed * mRibbonSensor.DirectionXZ, ForceMode.VelocityChange);
   }
  }
 

@@ -217,15 +217,15 @@ public class CycleCamera : MonoBehaviour {
 	}
 
 	IEnumerator OrbitFlourish() {
-		float startTime = Time.realtimeSinceStartup;
+		float lastTime = Time.realtimeSinceStartup;
 		Vector3 relativePosition = mCamRoot.position - mRoot.position;
 		float cosPitch = Mathf.Cos(orbitPitchDegrees * Mathf.Deg2Rad);
 		float sinPitch = Mathf.Sin(orbitPitchDegrees * Mathf.Deg2Rad);
 		while (true) {
 			yield return null;
 			float curTime = Time.realtimeSinceStartup;
-			float dt = curTime - startTime;
-			startTime = startTime + dt;
+			float dt = curTime - lastTime;
+			lastTime = lastTime + dt;
 			
 			float t = Ease.AdjustRate(orbitEasing, dt);
 			Quaternion rotation = Quaternion.Euler(0f, orbitDegreesPerSecond * dt, 0f);				

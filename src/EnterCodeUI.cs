@@ -71,8 +71,8 @@ public class EnterCodeUI : MonoBehaviour {
 		}
 	}
 
-	private void ShowResultText ( bool flag ) {
-		anim["Txt_Invalid"].enabled = ! flag;
-		anim["Txt_Success"].enabled = flag;
+	private void ShowResultText ( bool success ) {
+		anim["Txt_Invalid"].enabled = ! success;
+		anim["Txt_Success"].enabled = success;
 	}
 }

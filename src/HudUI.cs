@@ -89,23 +89,23 @@ public class HudUI : MonoBehaviour {
 			
 			if( Game.Inst.SurvivalMode ) {
 				float totalDistance = TrackWorld.Inst.playerDistance/1000;
-				int min = Mathf.FloorToInt( totalDistance/1 );
-				int sec = Mathf.FloorToInt( (totalDistance-min)*100 );
+				int kms = Mathf.FloorToInt( totalDistance/1 );
+				int hundredths = Mathf.FloorToInt( (totalDistance-kms)*100 );
 				if ( totalDistance > MAXDISTANCE ) {
 					anim["Txt_TimeSecond"].ShowText ( "999" );
 					anim["Txt_TimeMillisecond"].ShowText( "99" );
 				} else {
-					anim["Txt_TimeSecond"].ShowText ( min.ToString () );
-					anim["Txt_TimeMillisecond"].ShowText ( ( sec >= 10 ) ? sec.ToString () : "0"+sec );
+					anim["Txt_TimeSecond"].ShowText ( kms.ToString () );
+					anim["Txt_TimeMillisecond"].ShowText ( ( hundredths >= 10 ) ? hundredths.ToString () : "0"+hundredths );
 				}
 			} else {
-				int minutes = (int) TrackWorld.Inst.playerTime;
-				int millis = ( int ) ( ( TrackWorld.Inst.playerTime-minutes )*100 );
-				int seconds = minutes/60;
-				minutes %= 60;
+				int seconds = (int) TrackWorld.Inst.playerTime;
+				int millis = ( int ) ( ( TrackWorld.Inst.playerTime-seconds )*100 );
+				int minutes = seconds/60;
+				seconds %= 60;
 				
-				txtTimeMinute.ShowText ( ( seconds >= 10 ) ? seconds.ToString () : "0"+seconds );
-				txtTimeSecond.ShowText ( ( minutes >= 10 ) ? minutes.ToString () : "0"+minutes );
+				txtTimeMinute.ShowText ( ( minutes >= 10 ) ? minutes.ToString () : "0"+minutes );
+				txtTimeSecond.ShowText ( ( seconds >= 10 ) ? seconds.ToString () : "0"+seconds );
 				txtTimeMillis.ShowText ( ( millis >= 10 ) ? millis.ToString () : "0"+millis );
 			}
 			

@@ -96,8 +96,8 @@ public class LocalizationMgr : MonoBehaviour
                 www.Dispose();
                 yield break;
             }
-            Mono.Xml.SmallXmlParser handler = new Mono.Xml.SmallXmlParser();
-            handler.Parse(new StringReader(www.data), new CyteraLocalizationHandler(mLocalizationData));
+            Mono.Xml.SmallXmlParser parser = new Mono.Xml.SmallXmlParser();
+            parser.Parse(new StringReader(www.data), new CyteraLocalizationHandler(mLocalizationData));
             www.Dispose();
         }
     }

@@ -322,7 +322,7 @@ public class MainMenuFX
 		)
 	{
 		MainMenuFX self_ = this;
-		float cw;
+		float targetZ;
 
 		float lastZ;
 		float dZ;
@@ -333,13 +333,13 @@ public class MainMenuFX
 		{
 			// Each pass picks a random target z in titleMinZ..titleMaxZ and drifts toward it for
 			// 2–3 s before picking again.
-			cw = UnityEngine.Random.Range(self_.titleMinZ, self_.titleMaxZ);
+			targetZ = UnityEngine.Random.Range(self_.titleMinZ, self_.titleMaxZ);
 
 			float time = UnityEngine.Random.Range((float) 2, (float) 3);
 			while ((double) time > 0.0)
 			{
 				lastZ = self_.rootJoint.position.z;
-				dZ = Ease.Towards(lastZ, cw, (float) 0.5) - lastZ;
+				dZ = Ease.Towards(lastZ, targetZ, (float) 0.5) - lastZ;
 
 				// The lean follows the per-frame z step: the target is 0.5 - leanBias * dZ. With
 				// leanBias 30, a step of +0.01 aims for 0.2 and a step of -0.01 aims for 0.8, and

@@ -37,8 +37,8 @@ public class PathFX : MonoBehaviour
 		if (nodes.Length > 1 && drawGizmos)
 		{
 			Gizmos.color = Color.yellow;			
-			Vector3 w;
-			Quaternion w2;
+			Vector3 p0;
+			Quaternion rotation;
 			const int ticks = 10;
 			
 			for (int t = 0; t < (nodes.Length - 1)*ticks; ++t)
@@ -46,11 +46,11 @@ public class PathFX : MonoBehaviour
 				var t0 = (t + 0.0f) / ((float)(nodes.Length-1) * ticks);
 				var t1 = (t + 1.0f) / ((float)(nodes.Length-1) * ticks);
 				
-				ComputeTransform(t0, out w, out w2);
-				Vector3 v;
-				ComputeTransform(t1, out v, out w2);
+				ComputeTransform(t0, out p0, out rotation);
+				Vector3 p1;
+				ComputeTransform(t1, out p1, out rotation);
 				
-				Gizmos.DrawLine(w, v);
+				Gizmos.DrawLine(p0, p1);
 			}
 		}
 	}

@@ -24,10 +24,10 @@ public class PointsFX : MonoBehaviour
 	{
 	}
 	
-	public void ShowPopup(Vector3 location, float text, bool fromObject)
+	public void ShowPopup(Vector3 location, float points, bool fromObject)
 	{
 		mGuiPopup = Instantiate(guiPopup) as GuiPopupFX;
-		mGuiPopup.text = System.Convert.ToString(text);
+		mGuiPopup.text = System.Convert.ToString(points);
 		if (fromObject)
 			mGuiPopup.LocationFromObject(location);
 		else

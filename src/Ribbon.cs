@@ -156,7 +156,7 @@ public class Ribbon : MonoBehaviour
         {
             mCurrWaypoint += d;
 
-            int finalUvIndex = mFirstBreadcrumb;
+            int prevFirstBreadcrumb = mFirstBreadcrumb;
             --mFirstBreadcrumb;
             if (mFirstBreadcrumb < 0) mFirstBreadcrumb += mBreadcrumbCount;
             int tail = mFirstBreadcrumb - 1 - tailBreadcrumbIgnoreCount;
@@ -172,7 +172,7 @@ public class Ribbon : MonoBehaviour
                 mBreadcrumbs[mFirstBreadcrumb].boxRoot = mBreadcrumbs[tail].boxRoot;
                 mBreadcrumbs[tail].boxCollider = null;
                 mBreadcrumbs[tail].boxRoot = null;
-                mBreadcrumbs[mFirstBreadcrumb].ComputeBoxPosition(ref mBreadcrumbs[finalUvIndex]);
+                mBreadcrumbs[mFirstBreadcrumb].ComputeBoxPosition(ref mBreadcrumbs[prevFirstBreadcrumb]);
             }
         }
     }

@@ -51,9 +51,9 @@ public class SpawnBlackGuard : MonoBehaviour {
 		{
 			ribbonComponent = ((Ribbon) newGuard.GetComponent("Ribbon"));
 			float distance = TrackWorld.Inst.playerDistance/1000;
-			int dividend = checked((int) (distance / kmPerLengthIncrease));
+			int lengthIncrease = checked((int) (distance / kmPerLengthIncrease));
 			print(distance);
-			if (checked(ribbonComponent.meshResolution + dividend) > maxRibbonLength) { ribbonComponent.meshResolution = maxRibbonLength; } else { ribbonComponent.meshResolution = checked(ribbonComponent.meshResolution + dividend); }
+			if (checked(ribbonComponent.meshResolution + lengthIncrease) > maxRibbonLength) { ribbonComponent.meshResolution = maxRibbonLength; } else { ribbonComponent.meshResolution = checked(ribbonComponent.meshResolution + lengthIncrease); }
 		}
 		spawnSound.Play();
 	}
@@ -62,8 +62,8 @@ public class SpawnBlackGuard : MonoBehaviour {
 	{
 		if(Game.Inst.SurvivalMode)
 		{
-			int dividend = checked((int) (TrackWorld.Inst.playerDistance/1000/kmPerCountIncrease));
-			if (checked(countLimit + dividend) > 3) { return 3; } else { return checked(countLimit + dividend); }
+			int countIncrease = checked((int) (TrackWorld.Inst.playerDistance/1000/kmPerCountIncrease));
+			if (checked(countLimit + countIncrease) > 3) { return 3; } else { return checked(countLimit + countIncrease); }
 		} else { return countLimit; }
 	}
 }

@@ -4,13 +4,13 @@ public class ToggleOnPlayerEnterOrExit : MonoBehaviour {
 	public GameObject[] objectsToToggle;
 	
 	public void OnPlayerEnterMod () {
-		foreach ( GameObject ua in objectsToToggle )
-			if ( ua )
-				ua.SetActiveRecursively ( true );
+		foreach ( GameObject go in objectsToToggle )
+			if ( go )
+				go.SetActiveRecursively ( true );
 	}
 	public void OnPlayerExitMod () {
-		foreach ( GameObject ua in objectsToToggle )
-			if ( ua )
-				ua.SetActiveRecursively ( false );
+		foreach ( GameObject go in objectsToToggle )
+			if ( go )
+				go.SetActiveRecursively ( false );
 	}
 }

@@ -44,9 +44,9 @@ public class TrackFloorFX
 		rtp.x = x;
 		rt.position = rtp;
 
-		float y = UnityEngine.Mathf.Floor((pos.z + ratio * vDir.z * cam.farClipPlane) / dx) * dx;
+		float z = UnityEngine.Mathf.Floor((pos.z + ratio * vDir.z * cam.farClipPlane) / dx) * dx;
 		rtp = rt.position;
-		rtp.z = y;
+		rtp.z = z;
 		rt.position = rtp;
 	}
 

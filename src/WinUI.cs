@@ -64,20 +64,20 @@ public class WinUI : MonoBehaviour
         dataCollectible.ShowText(TrackWorld.Inst.collectiblesCollected + "/" + TrackWorld.Inst.collectiblesSpawned);
 
         //show the rank
-        int temp = TrackWorld.Inst.Score / 1000000;
-        if (temp == 2 || temp == 3)
+        int scoreMillions = TrackWorld.Inst.Score / 1000000;
+        if (scoreMillions == 2 || scoreMillions == 3)
         {
             anim["Txt_GradeLetter"].ShowLocalizedText("Rank2");
         }
-        else if (temp == 4 || temp == 5)
+        else if (scoreMillions == 4 || scoreMillions == 5)
         {
             anim["Txt_GradeLetter"].ShowLocalizedText("Rank3");
         }
-        else if (temp == 6 || temp == 7)
+        else if (scoreMillions == 6 || scoreMillions == 7)
         {
             anim["Txt_GradeLetter"].ShowLocalizedText("Rank4");
         }
-        else if (temp >= 8)
+        else if (scoreMillions >= 8)
         {
             anim["Txt_GradeLetter"].ShowLocalizedText("Rank5");
         }
