@@ -112,11 +112,10 @@ public class AnimationData : ScriptableObject
 		{
 			get
 			{
-				var t = new Color(tintMod.r * tint.r + tintAdd.r,
+				return new Color(tintMod.r * tint.r + tintAdd.r,
 								  tintMod.g * tint.g + tintAdd.g,
 								  tintMod.b * tint.b + tintAdd.b,
 								  tintMod.a * tint.a + tintAdd.a);
-				return t;
 			}
 		}
 
@@ -559,8 +558,7 @@ public class AnimationData : ScriptableObject
 				{
 					// button hover
 					var presentColor = buttonHoverColor;
-					var setColor = layer.Tint;
-					presentColor.a = setColor.a;
+					presentColor.a = layer.Tint.a;
 					GUI.color = presentColor;
 					if (GUI.Button(layer.imageBounds,
 										layer.image, ""))

@@ -217,8 +217,7 @@ public class BlackGuard : MonoBehaviour
       {
         int dir = (mRibbonSensor.RelativeLocation == RibbonSensor.Location.ToTheRight) ? 1 : -1;
 
-        float scale = 1.0f;
-        mBody.AddForce(dir * ribbonForce * scale * mRibbonSensor.DirectionXZ, ForceMode.VelocityChange);
+        mBody.AddForce(dir * ribbonForce * mRibbonSensor.DirectionXZ, ForceMode.VelocityChange);
       }
     }
   }

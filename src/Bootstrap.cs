@@ -17,16 +17,15 @@ public  class Bootstrap :  UnityEngine.MonoBehaviour
 	public System.Collections.IEnumerator Start(
 		)
 	{
-		Bootstrap self_ = this;
 		yield return null;
 
-		TrackWorld.initialTrackMod = ! UnityEngine.Application.isEditor ? 0 : self_.initialTrackMod;
+		TrackWorld.initialTrackMod = ! UnityEngine.Application.isEditor ? 0 : initialTrackMod;
 
 		ResourceMgr.Inst.Load("common.assetBundle");
 
-		if (UnityEngine.Application.isEditor && ! self_.startInMainMenu)
+		if (UnityEngine.Application.isEditor && ! startInMainMenu)
 		{
-			Game.Inst.LoadTrack(self_.initialTrack);
+			Game.Inst.LoadTrack(initialTrack);
 		}
 		else
 		{

@@ -16,11 +16,10 @@ public  class Collectable :  UnityEngine.MonoBehaviour
 	public void Start(
 		)
 	{
-		Collectable self_ = this;
 		if (TrackWorld.Inst)
 		{
-			self_.collectableSFX = (CollectableSFX)( (UnityEngine.Component) TrackWorld.Inst ).GetComponent( typeof( CollectableSFX));
-			self_.AddToSpawnedCount();
+			collectableSFX = (CollectableSFX) TrackWorld.Inst.GetComponent( typeof( CollectableSFX));
+			AddToSpawnedCount();
 		}
 	}
 

@@ -112,7 +112,7 @@ public class CustomizationMgr : MonoBehaviour {
   print(mask);
   BitMask32 bits = new BitMask32();
   bits.mask = mask;
-  gender = (Gender)(bits.GetBit(GenderBitIndex) ? 0 : 1);
+  gender = (bits.GetBit(GenderBitIndex) ? Gender.Male : Gender.Female);
   renderMode = (bits.GetBit(RenderBitIndex) ? RenderMode.HD : RenderMode.Normal);
   SetGlowColor(bits.Unpack(ColorPackStartIndex, ColorPackEndIndex));
  }

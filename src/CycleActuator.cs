@@ -216,8 +216,7 @@ public class CycleActuator : MonoBehaviour {
    mFlipTime = 0;
   }
   if (mFlipTime > engine.flipSeconds) {
-   Quaternion rotation = mBody.rotation;
-   Vector3 euler = rotation.eulerAngles;
+   Vector3 euler = mBody.rotation.eulerAngles;
    euler.z = 0;
    mBody.MoveRotation(Quaternion.Euler(euler));
    mFlipTime = 0;

@@ -182,8 +182,6 @@ public class CycleFX : MonoBehaviour
         mAnims.lean.normalizedTime = 0.5f; // Neutral pose
         mPose.Play(mAnims.lean.name);
 
-        mActuator = GetComponent<CycleActuator>();
-
         if( ribbonSparksPrefab )
         {
             Transform sparks = Instantiate( ribbonSparksPrefab , ribbonSparksRoot.position , ribbonSparksRoot.rotation ) as Transform;

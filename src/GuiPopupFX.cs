@@ -26,9 +26,8 @@ public class GuiPopupFX : MonoBehaviour
 	{
 		guiStyle = new GUIStyle(style);
 		playerColor = CustomizationMgr.Inst.GlowColor;
-		var correctColor = playerColor;
-		guiStyle.onNormal.textColor = correctColor;
-		guiStyle.normal.textColor = correctColor;
+		guiStyle.onNormal.textColor = playerColor;
+		guiStyle.normal.textColor = playerColor;
 
 		prevTime = Time.realtimeSinceStartup;
 	}
@@ -67,9 +66,8 @@ public class GuiPopupFX : MonoBehaviour
 		var color = playerColor;
 			color.a = alpha;
 
-		var correctColor = color;
-		guiStyle.onNormal.textColor = correctColor;
-		guiStyle.normal.textColor = correctColor;
+		guiStyle.onNormal.textColor = color;
+		guiStyle.normal.textColor = color;
 		alpha -= dt * fadingSpeed;
 
 		if (color.a <= 0.0f)

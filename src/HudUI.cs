@@ -68,7 +68,6 @@ public class HudUI : MonoBehaviour {
 	}
 
 	public void Update () {
-		bool flag = true;
 		if( !isPaused ) {
 			float energyLayerTime;
 			if ( CycleStatus.Inst ) {
@@ -89,7 +88,7 @@ public class HudUI : MonoBehaviour {
 			
 			if( Game.Inst.SurvivalMode ) {
 				float totalDistance = TrackWorld.Inst.playerDistance/1000;
-				int kms = Mathf.FloorToInt( totalDistance/1 );
+				int kms = Mathf.FloorToInt( totalDistance );
 				int hundredths = Mathf.FloorToInt( (totalDistance-kms)*100 );
 				if ( totalDistance > MAXDISTANCE ) {
 					anim["Txt_TimeSecond"].ShowText ( "999" );
@@ -113,9 +112,9 @@ public class HudUI : MonoBehaviour {
 			txtScoreNum.ShowText ( MakeIntoScore(Mathf.FloorToInt(visibleScore)));
 		}
 		
-		if ( flag & speedBar.time != null && anim.time <= speedBar.time )
+		if ( speedBar.time != null && anim.time <= speedBar.time )
 			speedBar.time = null;
-		if ( flag & energyBar.time != null && anim.time <= energyBar.time )
+		if ( energyBar.time != null && anim.time <= energyBar.time )
 			energyBar.time = null;
 
 		if ( anim.AtEnd && anim.HasClick )

@@ -107,11 +107,11 @@ public class MainMenuFX
 		// buffering UI while the coroutine waits on PendingLoad.
 		if (CustomizationMgr.Inst.isBlackGuard)
 		{
-			if (((object) resource == null) || ! (((Resource) resource).id == blackGuardResourceName)) {
+			if ((resource == null) || ! (resource.id == blackGuardResourceName)) {
 				resource = (AssetResource) ResourceMgr.Inst.Load(blackGuardResourceName);
-				if (! ((Resource) resource).IsLoaded) {
+				if (! resource.IsLoaded) {
 					mainMenu.ShowBuffering();
-					yield return ((Resource) resource).PendingLoad;
+					yield return resource.PendingLoad;
 					mainMenu.HideBuffering();
 				}
 				SwitchCyclePrefab(resource.AssetAsGameObject.animation);
@@ -123,7 +123,7 @@ public class MainMenuFX
 			{
 				// Going back to male swaps only when a resource model is showing, and clears
 				// resource so a later female or black-guard choice loads again.
-				if ((object) resource != null)
+				if (resource != null)
 				{
 					resource = null;
 					SwitchCyclePrefab(lightCyclePrefab);
@@ -131,11 +131,11 @@ public class MainMenuFX
 			}
 			else
 			{
-				if (((object) resource == null) || ! (((Resource) resource).id == femaleResourceName)) {
+				if ((resource == null) || ! (resource.id == femaleResourceName)) {
 					resource = (AssetResource) ResourceMgr.Inst.Load(femaleResourceName);
-					if (! ((Resource) resource).IsLoaded) {
+					if (! resource.IsLoaded) {
 						mainMenu.ShowBuffering();
-						yield return ((Resource) resource).PendingLoad;
+						yield return resource.PendingLoad;
 						mainMenu.HideBuffering();
 					}
 					SwitchCyclePrefab(resource.AssetAsGameObject.animation);
@@ -153,7 +153,6 @@ public class MainMenuFX
 	public void SwitchCyclePrefab(
 			UnityEngine.Animation prefab )
 	{
-		MainMenuFX self_ = this;
 		// The new cycle spawns at the old one's current position and rotation, so a swap during a
 		// sway or drive-off does not jump.
 		UnityEngine.Animation newLightCycle = (UnityEngine.Animation) UnityEngine.Object.Instantiate(prefab, rootJoint.position, rootJoint.rotation);
@@ -171,7 +170,7 @@ public class MainMenuFX
 		// Must run before the ribbon reroot, because the Find below goes through rootJoint, which
 		// only now points at the new cycle; until then the wheel joint fields still refer to the
 		// destroyed one.
-		self_.CannabalizeCycle();
+		CannabalizeCycle();
 
 		ribbon.RerootChasis(rootJoint.Find("tl_r_v_m_lightBikeStandard:dx_c_root/tl_r_v_m_lightBikeStandard:def_main"));
 	}
@@ -187,10 +186,9 @@ public class MainMenuFX
 	public System.Collections.IEnumerator Start(
 		)
 	{
-		MainMenuFX self_ = this;
-		self_.cameraRoot = UnityEngine.Camera.main.transform;
-		self_.initialCameraPosition = self_.cameraRoot.position;
-		self_.initialCameraRotation = self_.cameraRoot.rotation;
+		cameraRoot = UnityEngine.Camera.main.transform;
+		initialCameraPosition = cameraRoot.position;
+		initialCameraRotation = cameraRoot.rotation;
 
 		if (Game.Inst && Game.Inst.Attribs.ContainsKey("SkipIntro"))
 		{
@@ -200,41 +198,41 @@ public class MainMenuFX
 		// On the first visit with an intro prefab, the camera is parented to the intro animation
 		// and zeroed so the MainMenuCameraTrack clip drives it; it is unparented and restored to
 		// its saved pose after the intro.
-		if (MainMenuFX.firstTime && self_.bikeResPrefab)
+		if (MainMenuFX.firstTime && bikeResPrefab)
 		{
-			self_.cameraRoot.parent = self_.cameraIntroAnimation.transform;
-			self_.cameraRoot.localPosition = UnityEngine.Vector3.zero;
-			self_.cameraRoot.localRotation = UnityEngine.Quaternion.identity;
+			cameraRoot.parent = cameraIntroAnimation.transform;
+			cameraRoot.localPosition = UnityEngine.Vector3.zero;
+			cameraRoot.localRotation = UnityEngine.Quaternion.identity;
 
-			self_.cameraIntroAnimation.Play("MainMenuCameraTrack");
+			cameraIntroAnimation.Play("MainMenuCameraTrack");
 		}
 
-		self_.initialGroundSpeed = self_.groundSpeed;
-		self_.mainMenu = (MainMenuUI) GetComponent(typeof(MainMenuUI));
+		initialGroundSpeed = groundSpeed;
+		mainMenu = (MainMenuUI) GetComponent(typeof(MainMenuUI));
 
-		UnityEngine.Animation pendingAnimation = self_.lightCyclePrefab;
+		UnityEngine.Animation pendingAnimation = lightCyclePrefab;
 		bool isIntro = false;
 
-		self_.ribbon = (Ribbon) GetComponent(typeof(Ribbon));
-		self_.ribbon.enabled = false;
+		ribbon = (Ribbon) GetComponent(typeof(Ribbon));
+		ribbon.enabled = false;
 		// Disable for the main menu
 
-		if (MainMenuFX.firstTime && self_.bikeResPrefab)
+		if (MainMenuFX.firstTime && bikeResPrefab)
 		{
 			// Intro timing: 0.15 s before the bikeResPrefab effect spawns, then 2.6 s for it to
 			// play before it is removed.
 			yield return new UnityEngine.WaitForSeconds((float) 0.15);
 
-			UnityEngine.GameObject go = (UnityEngine.GameObject) UnityEngine.Object.Instantiate(self_.bikeResPrefab, self_.transform.position, self_.transform.rotation);
+			UnityEngine.GameObject go = (UnityEngine.GameObject) UnityEngine.Object.Instantiate(bikeResPrefab, transform.position, transform.rotation);
 
 			yield return new UnityEngine.WaitForSeconds((float) 2.6);
 			// finish the intro
 
 			UnityEngine.Object.Destroy(go);
 
-			self_.cameraRoot.parent = null;
-			self_.cameraRoot.position = self_.initialCameraPosition;
-			self_.cameraRoot.rotation = self_.initialCameraRotation;
+			cameraRoot.parent = null;
+			cameraRoot.position = initialCameraPosition;
+			cameraRoot.rotation = initialCameraRotation;
 
 			MainMenuFX.firstTime = false;
 
@@ -242,49 +240,49 @@ public class MainMenuFX
 		}
 		else if (CustomizationMgr.Inst.isBlackGuard)
 		{
-			self_.mainMenu.ShowBuffering();
+			mainMenu.ShowBuffering();
 
 			// Without the intro, the black guard must wait for its asset before the cycle can be
 			// spawned, so buffering stays visible until PendingLoad completes.
-			self_.isLoadingOtherCharacter = true;
-			AssetResource assetHandle = (AssetResource) ResourceMgr.Inst.Load(self_.blackGuardResourceName);
-			yield return ((Resource) assetHandle).PendingLoad;
+			isLoadingOtherCharacter = true;
+			AssetResource assetHandle = (AssetResource) ResourceMgr.Inst.Load(blackGuardResourceName);
+			yield return assetHandle.PendingLoad;
 
 			pendingAnimation = assetHandle.AssetAsGameObject.animation;
-			self_.mainMenu.HideBuffering();
+			mainMenu.HideBuffering();
 		}
 
 		// Only the Animation component is destroyed; its GameObject stays in the scene.
-		UnityEngine.Object.Destroy(self_.cameraIntroAnimation);
+		UnityEngine.Object.Destroy(cameraIntroAnimation);
 
-		self_.lightCycle = (UnityEngine.Animation) UnityEngine.Object.Instantiate(pendingAnimation, self_.transform.position, self_.transform.rotation);
-		self_.CannabalizeCycle();
+		lightCycle = (UnityEngine.Animation) UnityEngine.Object.Instantiate(pendingAnimation, transform.position, transform.rotation);
+		CannabalizeCycle();
 
-		self_.initialCyclePosition = self_.rootJoint.position;
-		self_.lean = self_.lightCycle["lean"];
-		self_.lean.speed = (float) 0;
+		initialCyclePosition = rootJoint.position;
+		lean = lightCycle["lean"];
+		lean.speed = (float) 0;
 		// Holds the lean at the middle of the clip so the cycle is centred before any state
 		// coroutine runs.
-		self_.lean.normalizedTime = (float) 0.5;
+		lean.normalizedTime = (float) 0.5;
 
 		if (isIntro)
 		{
 			// After the intro the cycle plays landing, then blends into the frozen lean pose over
 			// 0.5 s.
-			self_.lightCycle.Play("landing");
-			self_.lightCycle.CrossFade("lean", (float) 0.5);
+			lightCycle.Play("landing");
+			lightCycle.CrossFade("lean", (float) 0.5);
 		}
 
-		self_.lean.speed = (float) 0;
-		self_.groundSpeed = self_.initialGroundSpeed;
+		lean.speed = (float) 0;
+		groundSpeed = initialGroundSpeed;
 
-		self_.ribbon.enabled = true;
+		ribbon.enabled = true;
 
 		// Passes the new cycle's root to any OnPoseReady handler on this GameObject; no receiver
 		// is required.
-		self_.SendMessage("OnPoseReady", self_.rootJoint, UnityEngine.SendMessageOptions.DontRequireReceiver);
+		SendMessage("OnPoseReady", rootJoint, UnityEngine.SendMessageOptions.DontRequireReceiver);
 
-		self_.isLoadingOtherCharacter = false;
+		isLoadingOtherCharacter = false;
 	}
 
 	public void OnChangeState(
@@ -321,7 +319,6 @@ public class MainMenuFX
 	public System.Collections.IEnumerator DoCycle(
 		)
 	{
-		MainMenuFX self_ = this;
 		float targetZ;
 
 		float lastZ;
@@ -333,30 +330,30 @@ public class MainMenuFX
 		{
 			// Each pass picks a random target z in titleMinZ..titleMaxZ and drifts toward it for
 			// 2–3 s before picking again.
-			targetZ = UnityEngine.Random.Range(self_.titleMinZ, self_.titleMaxZ);
+			targetZ = UnityEngine.Random.Range(titleMinZ, titleMaxZ);
 
 			float time = UnityEngine.Random.Range((float) 2, (float) 3);
-			while ((double) time > 0.0)
+			while (time > 0.0)
 			{
-				lastZ = self_.rootJoint.position.z;
+				lastZ = rootJoint.position.z;
 				dZ = Ease.Towards(lastZ, targetZ, (float) 0.5) - lastZ;
 
 				// The lean follows the per-frame z step: the target is 0.5 - leanBias * dZ. With
 				// leanBias 30, a step of +0.01 aims for 0.2 and a step of -0.01 aims for 0.8, and
 				// the current value eases toward that target.
-				self_.lean.normalizedTime = Ease.Towards(self_.lean.normalizedTime, self_.leanBias * (float) -1 * dZ + (float) 0.5, (float) 0.95);
+				lean.normalizedTime = Ease.Towards(lean.normalizedTime, leanBias * (float) -1 * dZ + (float) 0.5, (float) 0.95);
 
-				dZ = self_.rootJoint.position.z + dZ;
-				cyclePos = self_.rootJoint.position;
+				dZ = rootJoint.position.z + dZ;
+				cyclePos = rootJoint.position;
 				cyclePos.z = dZ;
-				self_.rootJoint.position = cyclePos;
+				rootJoint.position = cyclePos;
 
 				time -= UnityEngine.Time.deltaTime;
 
-				self_.EaseCamera(self_.initialCameraPosition, self_.initialCameraRotation);
+				EaseCamera(initialCameraPosition, initialCameraRotation);
 				// Also rolls the cycle back into place if an earlier drive-off left it off to the
 				// side.
-				self_.ReturnCycleToInitialPosition();
+				ReturnCycleToInitialPosition();
 
 				yield return null;
 			}
@@ -366,23 +363,22 @@ public class MainMenuFX
 	public System.Collections.IEnumerator DoSideview(
 		)
 	{
-		MainMenuFX self_ = this;
 		// Runs for 1000 frames and then ends, leaving the camera and cycle wherever they reached.
 		for (int i = 0;
 				i < 1000;
 				i++)
 		{
-			self_.EaseCamera(self_.sideviewLocation.position, self_.sideviewLocation.rotation);
+			EaseCamera(sideviewLocation.position, sideviewLocation.rotation);
 
-			float cyclingPosZ = Ease.Towards(self_.rootJoint.position.z, self_.initialCyclePosition.z, (float) 0.75);
-			UnityEngine.Vector3 cyclePos = self_.rootJoint.position;
+			float cyclingPosZ = Ease.Towards(rootJoint.position.z, initialCyclePosition.z, (float) 0.75);
+			UnityEngine.Vector3 cyclePos = rootJoint.position;
 			cyclePos.z = cyclingPosZ;
-			self_.rootJoint.position = cyclePos;
+			rootJoint.position = cyclePos;
 
 			// Clamp01 keeps normalizedTime inside the clip while the lean returns to the middle.
-			self_.lean.normalizedTime = UnityEngine.Mathf.Clamp01(Ease.Towards(self_.lean.normalizedTime, (float) 0.5, (float) 0.95));
+			lean.normalizedTime = UnityEngine.Mathf.Clamp01(Ease.Towards(lean.normalizedTime, (float) 0.5, (float) 0.95));
 
-			self_.ReturnCycleToInitialPosition();
+			ReturnCycleToInitialPosition();
 
 			yield return null;
 		}
@@ -391,25 +387,24 @@ public class MainMenuFX
 	public System.Collections.IEnumerator DoDriveoff(
 		)
 	{
-		MainMenuFX self_ = this;
 		for (int i = 0;
 				i < 1000;
 				i++)
 		{
-			self_.EaseCamera(self_.sideviewLocation.position, self_.sideviewLocation.rotation);
+			EaseCamera(sideviewLocation.position, sideviewLocation.rotation);
 
-			float cyclingPosZ = Ease.Towards(self_.rootJoint.position.z, self_.initialCyclePosition.z, (float) 0.75);
-			UnityEngine.Vector3 cyclePos = self_.rootJoint.position;
+			float cyclingPosZ = Ease.Towards(rootJoint.position.z, initialCyclePosition.z, (float) 0.75);
+			UnityEngine.Vector3 cyclePos = rootJoint.position;
 			cyclePos.z = cyclingPosZ;
-			self_.rootJoint.position = cyclePos;
+			rootJoint.position = cyclePos;
 
 			// Moves the cycle along +x at driveOffSpeed units per second; this routine never calls
 			// ReturnCycleToInitialPosition, so the cycle keeps moving away.
-			float cyclingPosX = self_.rootJoint.position.x + self_.driveOffSpeed * UnityEngine.Time.deltaTime;
-			cyclePos = self_.rootJoint.position;
+			float cyclingPosX = rootJoint.position.x + driveOffSpeed * UnityEngine.Time.deltaTime;
+			cyclePos = rootJoint.position;
 			cyclePos.x = cyclingPosX;
-			self_.rootJoint.position = cyclePos;
-			self_.lean.normalizedTime = UnityEngine.Mathf.Clamp01(Ease.Towards(self_.lean.normalizedTime, (float) 0.5, (float) 0.95));
+			rootJoint.position = cyclePos;
+			lean.normalizedTime = UnityEngine.Mathf.Clamp01(Ease.Towards(lean.normalizedTime, (float) 0.5, (float) 0.95));
 
 			yield return null;
 		}

@@ -214,8 +214,6 @@ public partial class TrackWorld : MonoBehaviour
 		
 		if (Game.Inst != null)
 		{
-			mActiveMods = new List<TrackMod>(Game.Inst.CurrTrack.bootstrapMods.Count);
-				
 			yield return StartCoroutine(Loading());
 			
 			if (doPanOver)

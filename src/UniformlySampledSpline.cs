@@ -61,7 +61,6 @@ using UnityEngine;
       acc[i] = total;
     }
     // inclusive bounds
-    if (numSamples < 2) numSamples = 2;
     samples = new Sample[numSamples];
     int col = 0;
     Sample s = new Sample();

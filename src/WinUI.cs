@@ -25,7 +25,6 @@ public class WinUI : MonoBehaviour
         //load our component
         anim = GetComponent(typeof(AnimationFX)) as AnimationFX;
 
-        CycleStatus cs = (CycleStatus)FindObjectOfType(typeof(CycleStatus));
         score = TrackWorld.Inst.Score;
 
         //fill in the end stats
