@@ -73,10 +73,10 @@ public class Game : MonoBehaviour
         h["v"] = 1;
 
         // Customization
-        h["cm"] = CustomizationMgr.Inst.ToMask;
+        h[CustomizationMgr.JsonKey] = CustomizationMgr.Inst.ToMask;
 
         // Unlockables
-        h["um"] = UnlockMgr.Inst.ToJson();
+        h[UnlockMgr.JsonKey] = UnlockMgr.Inst.ToJson();
 
         return JSON.JsonEncode( h );
     } }
@@ -225,10 +225,10 @@ public class Game : MonoBehaviour
     public void FromJson(string data) {
         var json = (Hashtable)JSON.JsonDecode( data );
         
-        var umVars = (ArrayList)json["um"];
+        var umVars = (ArrayList)json[UnlockMgr.JsonKey];
         UnlockMgr.Inst.FromJson( umVars );
         
-        double json_masked = (double)json["cm"];
+        double json_masked = (double)json[CustomizationMgr.JsonKey];
         CustomizationMgr.Inst.FromMask( System.Convert.ToInt32(json_masked) );
     }
     

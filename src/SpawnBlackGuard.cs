@@ -21,7 +21,7 @@ public class SpawnBlackGuard : MonoBehaviour {
 	
 	public void Awake()
 	{
-		countLimit = Mathf.Min(countLimit, 3);
+		countLimit = Mathf.Min(countLimit, BlackGuardMgr.MaxCount);
 		if(optionalAlternateSpawnPosition == null)
 			optionalAlternateSpawnPosition = transform;
 	}
@@ -63,7 +63,7 @@ public class SpawnBlackGuard : MonoBehaviour {
 		if(Game.Inst.SurvivalMode)
 		{
 			int countIncrease = checked((int) (TrackWorld.Inst.playerDistance/1000/kmPerCountIncrease));
-			if (checked(countLimit + countIncrease) > 3) { return 3; } else { return checked(countLimit + countIncrease); }
+			if (checked(countLimit + countIncrease) > BlackGuardMgr.MaxCount) { return BlackGuardMgr.MaxCount; } else { return checked(countLimit + countIncrease); }
 		} else { return countLimit; }
 	}
 }
