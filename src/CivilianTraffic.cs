@@ -10,11 +10,11 @@
 [UnityEngine.RequireComponent(typeof(UnityEngine.Rigidbody))]
 public  class CivilianTraffic :  UnityEngine.MonoBehaviour
 {
-	public float topSpeed = (float) 50;
+	public float topSpeed = 50.0F;
 
 	public bool reverse = false;
 
-	public float energyDrainOnCollision = (float) 0.15;
+	public float energyDrainOnCollision = 0.15F;
 
 	private TrackSensor sensor;
 
@@ -26,7 +26,7 @@ public  class CivilianTraffic :  UnityEngine.MonoBehaviour
 		sensor = (TrackSensor) GetComponent(typeof(TrackSensor));
 		body = this.rigidbody;
 		// Lowers the centre of mass by one unit, making the body less prone to roll.
-		body.centerOfMass = body.centerOfMass + new UnityEngine.Vector3((float) 0, (float) -1, (float) 0);
+		body.centerOfMass = body.centerOfMass + new UnityEngine.Vector3(0.0F, -1.0F, 0.0F);
 	}
 
 	public void FixedUpdate(
@@ -37,21 +37,21 @@ public  class CivilianTraffic :  UnityEngine.MonoBehaviour
 		{
 			if (reverse)
 			{
-				lookdirection *= (float) -1;
+				lookdirection *= -1.0F;
 			}
 
 			body.MoveRotation(UnityEngine.Quaternion.LookRotation(lookdirection));
 
 			// y is zeroed before normalizing, so the speed target stays horizontal even when the
 			// rotation follows a sloped sample.
-			lookdirection.y = (float) 0;
+			lookdirection.y = 0.0F;
 			lookdirection.Normalize();
 			// ForceMode.Acceleration ignores mass, so the mass factor scales the correction; with
 			// mass 1 and forward speed 40, the push is 10 toward 50.
 			UnityEngine.Vector3 dV = body.mass * (topSpeed * lookdirection - body.velocity);
-			dV.y = (float) 0;
+			dV.y = 0.0F;
 			body.AddForce(dV, UnityEngine.ForceMode.Acceleration);
-			body.AddForce(new UnityEngine.Vector3((float) 0, (float) -30, (float) 0), UnityEngine.ForceMode.Acceleration);
+			body.AddForce(new UnityEngine.Vector3(0.0F, -30.0F, 0.0F), UnityEngine.ForceMode.Acceleration);
 		}
 	}
 

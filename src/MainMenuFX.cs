@@ -27,21 +27,21 @@ public class MainMenuFX
 
 	public UnityEngine.Transform sideviewLocation;
 
-	public float cameraEaseRate = (float) 0.9;
+	public float cameraEaseRate = 0.9F;
 
-	public float titleMinZ = (float) 0;
+	public float titleMinZ = 0.0F;
 
-	public float titleMaxZ = (float) 5;
+	public float titleMaxZ = 5.0F;
 
-	public float groundSpeed = (float) 5;
+	public float groundSpeed = 5.0F;
 
-	public float groundMod = (float) 50;
+	public float groundMod = 50.0F;
 
-	public float wheelTurn = (float) 5;
+	public float wheelTurn = 5.0F;
 
-	public float driveOffSpeed = (float) 25;
+	public float driveOffSpeed = 25.0F;
 
-	public float leanBias = (float) 30;
+	public float leanBias = 30.0F;
 
 	private UnityEngine.Animation lightCycle;
 
@@ -221,11 +221,11 @@ public class MainMenuFX
 		{
 			// Intro timing: 0.15 s before the bikeResPrefab effect spawns, then 2.6 s for it to
 			// play before it is removed.
-			yield return new UnityEngine.WaitForSeconds((float) 0.15);
+			yield return new UnityEngine.WaitForSeconds(0.15F);
 
 			UnityEngine.GameObject go = (UnityEngine.GameObject) UnityEngine.Object.Instantiate(bikeResPrefab, transform.position, transform.rotation);
 
-			yield return new UnityEngine.WaitForSeconds((float) 2.6);
+			yield return new UnityEngine.WaitForSeconds(2.6F);
 			// finish the intro
 
 			UnityEngine.Object.Destroy(go);
@@ -260,20 +260,20 @@ public class MainMenuFX
 
 		initialCyclePosition = rootJoint.position;
 		lean = lightCycle["lean"];
-		lean.speed = (float) 0;
+		lean.speed = 0.0F;
 		// Holds the lean at the middle of the clip so the cycle is centred before any state
 		// coroutine runs.
-		lean.normalizedTime = (float) 0.5;
+		lean.normalizedTime = 0.5F;
 
 		if (isIntro)
 		{
 			// After the intro the cycle plays landing, then blends into the frozen lean pose over
 			// 0.5 s.
 			lightCycle.Play("landing");
-			lightCycle.CrossFade("lean", (float) 0.5);
+			lightCycle.CrossFade("lean", 0.5F);
 		}
 
-		lean.speed = (float) 0;
+		lean.speed = 0.0F;
 		groundSpeed = initialGroundSpeed;
 
 		ribbon.enabled = true;
@@ -332,16 +332,16 @@ public class MainMenuFX
 			// 2–3 s before picking again.
 			targetZ = UnityEngine.Random.Range(titleMinZ, titleMaxZ);
 
-			float time = UnityEngine.Random.Range((float) 2, (float) 3);
+			float time = UnityEngine.Random.Range(2.0F, 3.0F);
 			while (time > 0.0)
 			{
 				lastZ = rootJoint.position.z;
-				dZ = Ease.Towards(lastZ, targetZ, (float) 0.5) - lastZ;
+				dZ = Ease.Towards(lastZ, targetZ, 0.5F) - lastZ;
 
 				// The lean follows the per-frame z step: the target is 0.5 - leanBias * dZ. With
 				// leanBias 30, a step of +0.01 aims for 0.2 and a step of -0.01 aims for 0.8, and
 				// the current value eases toward that target.
-				lean.normalizedTime = Ease.Towards(lean.normalizedTime, leanBias * (float) -1 * dZ + (float) 0.5, (float) 0.95);
+				lean.normalizedTime = Ease.Towards(lean.normalizedTime, leanBias * -1.0F * dZ + 0.5F, 0.95F);
 
 				dZ = rootJoint.position.z + dZ;
 				cyclePos = rootJoint.position;
@@ -370,13 +370,13 @@ public class MainMenuFX
 		{
 			EaseCamera(sideviewLocation.position, sideviewLocation.rotation);
 
-			float cyclingPosZ = Ease.Towards(rootJoint.position.z, initialCyclePosition.z, (float) 0.75);
+			float cyclingPosZ = Ease.Towards(rootJoint.position.z, initialCyclePosition.z, 0.75F);
 			UnityEngine.Vector3 cyclePos = rootJoint.position;
 			cyclePos.z = cyclingPosZ;
 			rootJoint.position = cyclePos;
 
 			// Clamp01 keeps normalizedTime inside the clip while the lean returns to the middle.
-			lean.normalizedTime = UnityEngine.Mathf.Clamp01(Ease.Towards(lean.normalizedTime, (float) 0.5, (float) 0.95));
+			lean.normalizedTime = UnityEngine.Mathf.Clamp01(Ease.Towards(lean.normalizedTime, 0.5F, 0.95F));
 
 			ReturnCycleToInitialPosition();
 
@@ -393,7 +393,7 @@ public class MainMenuFX
 		{
 			EaseCamera(sideviewLocation.position, sideviewLocation.rotation);
 
-			float cyclingPosZ = Ease.Towards(rootJoint.position.z, initialCyclePosition.z, (float) 0.75);
+			float cyclingPosZ = Ease.Towards(rootJoint.position.z, initialCyclePosition.z, 0.75F);
 			UnityEngine.Vector3 cyclePos = rootJoint.position;
 			cyclePos.z = cyclingPosZ;
 			rootJoint.position = cyclePos;
@@ -404,7 +404,7 @@ public class MainMenuFX
 			cyclePos = rootJoint.position;
 			cyclePos.x = cyclingPosX;
 			rootJoint.position = cyclePos;
-			lean.normalizedTime = UnityEngine.Mathf.Clamp01(Ease.Towards(lean.normalizedTime, (float) 0.5, (float) 0.95));
+			lean.normalizedTime = UnityEngine.Mathf.Clamp01(Ease.Towards(lean.normalizedTime, 0.5F, 0.95F));
 
 			yield return null;
 		}
@@ -427,7 +427,7 @@ public class MainMenuFX
 		// at the start, and within 0.1 of the start it is left alone.
 		if (rootJoint.position.x > initialCyclePosition.x)
 		{
-			float clampPos = initialCyclePosition.x - (float) 10;
+			float clampPos = initialCyclePosition.x - 10.0F;
 			UnityEngine.Vector3 iPos = rootJoint.position;
 			iPos.x = clampPos;
 			rootJoint.position = iPos;
@@ -463,13 +463,13 @@ public class MainMenuFX
 		{
 			// wheelRot grows by wheelTurn degrees per second about x and is multiplied onto each
 			// wheel's current rotation.
-			wheelRot *= UnityEngine.Quaternion.Euler(wheelTurn * UnityEngine.Time.deltaTime, (float) 0, (float) 0);
+			wheelRot *= UnityEngine.Quaternion.Euler(wheelTurn * UnityEngine.Time.deltaTime, 0.0F, 0.0F);
 			frontWheelJoint.rotation = frontWheelJoint.rotation * wheelRot;
 			rearWheelJoint.rotation = rearWheelJoint.rotation * wheelRot;
 
 			// The ribbon's waypoints shift by the same x step as the ground, so the trail stays
 			// fixed against the moving floor.
-			ribbon.OffsetWaypoints(new UnityEngine.Vector3(groundSpeed * UnityEngine.Time.deltaTime, (float) 0, (float) 0));
+			ribbon.OffsetWaypoints(new UnityEngine.Vector3(groundSpeed * UnityEngine.Time.deltaTime, 0.0F, 0.0F));
 		}
 	}
 

@@ -10,9 +10,9 @@ public class NoiseFX
 {
 	public Noise noise;
 
-	public float inScale = (float) 1;
+	public float inScale = 1.0F;
 
-	public float outScale = (float) 1;
+	public float outScale = 1.0F;
 
 	public void OnPostRender(
 		)
@@ -21,13 +21,13 @@ public class NoiseFX
 		UnityEngine.GL.LoadOrtho();
 		UnityEngine.GL.Color(UnityEngine.Color.yellow);
 		UnityEngine.GL.Begin(UnityEngine.GL.LINES);
-		float incr = (float) 1 / (float) 1000;
+		float incr = 1.0F / 1000.0F;
 		int i = 0;
 		while (i < 1000)
 		{
-			UnityEngine.GL.Vertex3((float) i * incr, (float) 0.5 + (float) 0.5 * outScale * noise.Perlin(UnityEngine.Time.time + inScale * (float) i * incr), (float) 0);
+			UnityEngine.GL.Vertex3((float) i * incr, 0.5F + 0.5F * outScale * noise.Perlin(UnityEngine.Time.time + inScale * (float) i * incr), 0.0F);
 			i = checked(i + 1);
-			UnityEngine.GL.Vertex3((float) i * incr, (float) 0.5 + (float) 0.5 * outScale * noise.Perlin(UnityEngine.Time.time + inScale * (float) i * incr), (float) 0);
+			UnityEngine.GL.Vertex3((float) i * incr, 0.5F + 0.5F * outScale * noise.Perlin(UnityEngine.Time.time + inScale * (float) i * incr), 0.0F);
 		}
 
 		UnityEngine.GL.End();

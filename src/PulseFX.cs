@@ -7,11 +7,11 @@ public class PulseFX
 :
 	UnityEngine.MonoBehaviour
 {
-	public float minScale = (float) 0.5;
+	public float minScale = 0.5F;
 
-	public float maxScale = (float) 1;
+	public float maxScale = 1.0F;
 
-	public float pulsesPerSecond = (float) 1;
+	public float pulsesPerSecond = 1.0F;
 
 	private UnityEngine.Transform mRoot;
 
@@ -27,7 +27,7 @@ public class PulseFX
 	public void Update(
 		)
 	{
-		mRoot.localScale = ((minScale + (float) 0.5 * (UnityEngine.Mathf.Sin(UnityEngine.Time.time * pulsesPerSecond * 6.28318F) + (float) 1) * (maxScale - minScale)) * mBaseScale);
+		mRoot.localScale = ((minScale + 0.5F * (UnityEngine.Mathf.Sin(UnityEngine.Time.time * pulsesPerSecond * 6.28318F) + 1.0F) * (maxScale - minScale)) * mBaseScale);
 	}
 
 	public void Main(

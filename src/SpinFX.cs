@@ -9,7 +9,7 @@ public class SpinFX
 {
 	public bool randomSeed = true;
 
-	public float speed = (float) 0;
+	public float speed = 0.0F;
 
 	public UnityEngine.Vector3 axis = UnityEngine.Vector3.up;
 

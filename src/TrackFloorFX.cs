@@ -10,7 +10,7 @@ public class TrackFloorFX
 {
 	public int tiling = 200;
 
-	public float ratio = (float) 0.5;
+	public float ratio = 0.5F;
 
 	private UnityEngine.Transform rt;
 
