@@ -15,9 +15,4 @@ public  class BoostTile :  UnityEngine.MonoBehaviour
 			boostSound.Play();
 		}
 	}
-
-	public void Main(
-		)
-	{
-	}
 }

@@ -32,9 +32,4 @@ public  class Bootstrap :  UnityEngine.MonoBehaviour
 			UnityEngine.Application.LoadLevel("LightCycleMainMenu");
 		}
 	}
-
-	public void Main(
-		)
-	{
-	}
 }

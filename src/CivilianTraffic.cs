@@ -71,9 +71,4 @@ public  class CivilianTraffic :  UnityEngine.MonoBehaviour
 	{
 		status.DrainEnergy(energyDrainOnCollision);
 	}
-
-	public void Main(
-		)
-	{
-	}
 }

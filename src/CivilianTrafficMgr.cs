@@ -22,9 +22,4 @@ public  class CivilianTrafficMgr :  UnityEngine.MonoBehaviour
 	{
 		return currentCivilianTraffic >= maxCivilianTraffic;
 	}
-
-	public void Main(
-		)
-	{
-	}
 }

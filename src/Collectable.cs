@@ -57,9 +57,4 @@ public  class Collectable :  UnityEngine.MonoBehaviour
 			UnityEngine.Object.Destroy(gameObject);
 		}
 	}
-
-	public void Main(
-		)
-	{
-	}
 }

@@ -472,9 +472,4 @@ public class MainMenuFX
 			ribbon.OffsetWaypoints(new UnityEngine.Vector3(groundSpeed * UnityEngine.Time.deltaTime, 0.0F, 0.0F));
 		}
 	}
-
-	public void Main(
-		)
-	{
-	}
 }

@@ -32,9 +32,4 @@ public class NoiseFX
 
 		UnityEngine.GL.End();
 	}
-
-	public void Main(
-		)
-	{
-	}
 }

@@ -29,9 +29,4 @@ public class PulseFX
 	{
 		mRoot.localScale = ((minScale + 0.5F * (UnityEngine.Mathf.Sin(UnityEngine.Time.time * pulsesPerSecond * 6.28318F) + 1.0F) * (maxScale - minScale)) * mBaseScale);
 	}
-
-	public void Main(
-		)
-	{
-	}
 }

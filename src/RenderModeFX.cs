@@ -17,9 +17,4 @@ public class RenderModeFX
 			UnityEngine.Object.Destroy(gameObject);
 		}
 	}
-
-	public void Main(
-		)
-	{
-	}
 }

@@ -31,9 +31,4 @@ public class SpinFX
 	{
 		mRoot.Rotate(axis * UnityEngine.Time.deltaTime * speed);
 	}
-
-	public void Main(
-		)
-	{
-	}
 }

@@ -49,9 +49,4 @@ public class TrackFloorFX
 		rtp.z = z;
 		rt.position = rtp;
 	}
-
-	public void Main(
-		)
-	{
-	}
 }
